@@ -1,5 +1,6 @@
 using UnityEngine;
 using QUADETRA;
+using QUADETRAUtils = QUADETRA.QUADETRAUtils;
 
 /// <summary>
 /// Plays the shared click sound, so it can be wired to a button's OnClick.

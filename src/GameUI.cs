@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using QUADETRA;
+using QUADETRAUtils = QUADETRA.QUADETRAUtils;
 
 /// <summary>
 /// In-game score, best score and coin display, plus its game-over grow animation.

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using QUADETRA;
+using QUADETRAUtils = QUADETRA.QUADETRAUtils;
 
 /// <summary>
 /// Game-over menu; buttons wait off-screen at y -1500 and slide up to -1000.

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using QUADETRA;
+using QUADETRAUtils = QUADETRA.QUADETRAUtils;
 using QUADETRA.QUADETRAGifts;
 using QUADETRA.QUADETRACockpit;
 

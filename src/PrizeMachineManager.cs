@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using QUADETRA;
+using QUADETRAUtils = QUADETRA.QUADETRAUtils;
 
 /// <summary>
 /// Hands out one prize per raffle by walking a fixed, persisted sequence of prize types, then

@@ -3,7 +3,6 @@ using QUADETRA.QUADETRAUtils;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using QUADETRA.POABA;
 using QUADETRA.QUADETRAExtendedPlayerPrefs;
 
 #if UNITY_5_5_OR_NEWER

@@ -1,5 +1,6 @@
 using UnityEngine;
 using QUADETRA;
+using QUADETRAUtils = QUADETRA.QUADETRAUtils;
 
 /// <summary>
 /// Holds the materials and light settings of the current visual theme. The getters return whatever

@@ -1,0 +1,10 @@
+namespace QUADETRA.QUADETRACockpit
+{
+	/// <summary>
+	/// Ad placements. L = on loading.
+	/// </summary>
+	public enum POPs
+	{
+		L
+	}
+}

@@ -1,0 +1,147 @@
+// Plain stand-in for Unity's engine components and assets: Camera, audio, physics, particles, renderers, lights, materials, sprites, textures.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		static Camera mainOverride;
+
+		// The host may set it; otherwise the first live Camera.
+		public static Camera main
+		{
+			get => mainOverride is not null && !mainOverride.destroyed ? mainOverride : FindObjectOfType<Camera>();
+			set => mainOverride = value;
+		}
+
+		public bool orthographic { get; set; }
+
+		// Screen and world match 1:1 here.
+		public Vector3 ScreenToWorldPoint(Vector3 position) => position;
+	}
+
+	public class Canvas : Behaviour { }
+
+	public class AudioListener : Behaviour
+	{
+		public static float volume { get; set; } = 1f;
+	}
+
+	public class AudioClip : Object
+	{
+		public AudioClip() { }
+		public AudioClip(string name) { this.name = name; }
+	}
+
+	public class AudioSource : Behaviour
+	{
+		// Names of the clips played, in order (for tests and the host).
+		public static List<string> Played { get; } = new List<string>();
+
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1f;
+		public bool isPlaying { get; private set; }
+
+		public void Play()
+		{
+			if (clip is null || !isActiveAndEnabled) return;
+			isPlaying = true;
+			Played.Add(clip.name);
+		}
+
+		public void Stop() => isPlaying = false;
+
+		public void PlayOneShot(AudioClip clip)
+		{
+			if (clip is not null && isActiveAndEnabled) Played.Add(clip.name);
+		}
+
+		public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
+	}
+
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+	public class Rigidbody : Component
+	{
+		public bool isKinematic { get; set; }
+		public Vector3 velocity { get; set; }
+
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+		{
+			if (!isKinematic) velocity += force;
+		}
+	}
+
+	public class ParticleSystem : Component
+	{
+		public bool isPlaying { get; private set; }
+		public int PlayCount { get; private set; }
+
+		public void Play() { isPlaying = true; PlayCount++; }
+		public void Stop() => isPlaying = false;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public Material material { get; set; }
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class SpriteRenderer : Renderer
+	{
+		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
+	}
+
+	public class Light : Behaviour
+	{
+		public Color color { get; set; } = Color.white;
+		public float intensity { get; set; } = 1f;
+	}
+
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> known = new Dictionary<string, Shader>();
+
+		// The same name always gives the same Shader.
+		public static Shader Find(string name)
+		{
+			lock (known)
+			{
+				if (!known.TryGetValue(name, out var s)) known[name] = s = new Shader { name = name };
+				return s;
+			}
+		}
+	}
+
+	public class Material : Object
+	{
+		public Shader shader { get; set; }
+		public Color color { get; set; } = Color.white;
+
+		public Material(Shader shader) { this.shader = shader; name = shader?.name; }
+		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
+	}
+
+	public class Texture : Object
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(string name) { this.name = name; }
+	}
+
+	public class Sprite : Object
+	{
+		public Rect rect { get; set; }
+
+		public Sprite() : this(null) { }
+		public Sprite(string name, float width = 100f, float height = 100f) { this.name = name; rect = new Rect(0f, 0f, width, height); }
+	}
+}
