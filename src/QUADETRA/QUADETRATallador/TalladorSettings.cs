@@ -177,9 +177,9 @@ namespace QUADETRA.QUADETRATallador
 
         private void CreateTable(string databaseObjectClassName)
         {
-            // The type is looked up only in the executing assembly; a class defined elsewhere
-            // yields null here.
-            Type objectType = Assembly.GetExecutingAssembly().GetType(databaseObjectClassName);
+            // Resolved as RestoreTable resolves the CSV names, so an assembly-qualified file name
+            // reaches a class defined in another assembly.
+            Type objectType = Type.GetType(databaseObjectClassName);
             MethodInfo createTableMethodMethod = typeof(DB).GetMethod("CreateTable").MakeGenericMethod(objectType);
             createTableMethodMethod.Invoke(new DB(dbName, dbVersion), new object[0]);
         }
