@@ -44,6 +44,8 @@ public class GameManager : SingletonGO<GameManager>
     {
         IAPPricesData.Init();
         GameUIScript.FirstSessionBestScoreAnimation();
+        // Later runs keep the rider that the store or the prize machine set before their fade.
+        PlayerManagerScript.SetPlayer(SingletonGO<SSManager>.Instance.GetActiveSkinIndex());
         ResetGame();
     }
 
@@ -78,7 +80,6 @@ public class GameManager : SingletonGO<GameManager>
         GameUIScript.UpdateScoreText(0);
         GameUIScript.UpdateBestScoreText();
 
-        PlayerManagerScript.SetPlayer(SingletonGO<SSManager>.Instance.GetActiveSkinIndex());
         PlayerManagerScript.StartRun();
     }
 

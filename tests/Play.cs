@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Threading;
+using QUADETRA.QUADETRACockpit;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Tests
 {
@@ -17,6 +19,22 @@ namespace Tests
 			Directory.CreateDirectory(Application.dataPath);
 			return dir;
 		}
+
+		/// <summary>
+		/// Starts the game as the player does, on a new device, against the given server; runs
+		/// frames until gameScene is on, calling onFrame after each frame.
+		/// </summary>
+		public static bool Start(CockpitServer.Server server, Action onFrame = null)
+		{
+			NewDevice();
+			server?.Start();
+			CockpitSettings.Instance.localURL = server != null ? server.Url : "http://127.0.0.1:" + CockpitServer.Server.FreePort() + "/";
+			GameScenes.Register();
+			SceneManager.LoadScene("Loading");
+			return Until(() => { onFrame?.Invoke(); return SceneManager.GetActiveScene().name == "gameScene"; }, 40f);
+		}
+
+		public static string Text(string objectName) => GameObject.Find(objectName).GetComponent<UnityEngine.UI.Text>().text;
 
 		public static void Seconds(float seconds) => Engine.RunSeconds(seconds);
 

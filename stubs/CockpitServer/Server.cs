@@ -57,7 +57,7 @@ namespace CockpitServer
                 ("POST", new Regex("^rest/users/$"), true, Register),
                 ("PUT", new Regex("^rest/users/(\\d+)/$"), true, UpdateUser),
                 ("DELETE", new Regex(user + "data/$"), true, DeleteData),
-                ("GET", new Regex(user + "parameters/$"), true, (m, b) => ForUser(m, "Game parameters", () => this.data["parameters"] ?? new JObject())),
+                ("GET", new Regex(user + "parameters/$"), true, (m, b) => ForUser(m, "Game parameters", () => this.data["parameters"] ?? JObject.Parse("{\"releaseManagers\":{\"elements\":[]},\"inGameParameters\":{\"lastUpdated\":\"0\",\"data\":{}}}"))),
                 ("POST", new Regex(user + "users-login/$"), true, (m, b) => ForUser(m, "Login logged", () => AddLog(LoginLogs, m, b))),
                 ("POST", new Regex(user + "promotions-logs/$"), true, (m, b) => ForUser(m, "Promotion logged", () => AddLog(PromotionLogs, m, b))),
                 ("GET", new Regex(user + "promotions/$"), true, (m, b) => ForUser(m, "User promotions",
