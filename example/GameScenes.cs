@@ -20,34 +20,44 @@ public static class GameScenes
     /// </summary>
     public static Text LoadingText;
 
-    // The store's skins; the position in this list is also the skin's skinIndex. The name is the
-    // character's product name (IAP items are bought by skinIndex, see SSCustomActionButton); price is
-    // coins for a game item, the coins to hold for an achievement, the default local price for an IAP item.
-    static readonly (string name, SkinType type, string price)[] Skins =
+    // The store's skins in store order. The position in this list is what SSManager's price table (store
+    // position -> product), the prize characters' storeIndex - 1 and the strip character read; id is the
+    // skin's skinIndex, which SSCustomActionButton buys by (skinIndex -> product), the active-skin pref keeps
+    // and the player's characters are indexed by: the two tables list the same products in these two orders,
+    // but for the coming-soon skins, which come last (the slider's right arrow and drag stop before the first
+    // one), and GeekySurfer and GoldMiner, which take their places. price is coins for a game item, the coins
+    // to hold for an achievement, the default local price for an IAP item (shown on the buy button only).
+    static readonly (string name, int id, SkinType type, string price)[] Skins =
     {
-        ("SledKid", SkinType.DefaultSkin, ""), ("Random", SkinType.RandomGameItem, ""),
-        ("RocketFrog", SkinType.GameItem, "300"), ("DoorSlider", SkinType.GameItem, "300"),
-        ("SledgeGirl", SkinType.GameItem, "250"), ("Giraffe", SkinType.IAPItem, "$0.99"),
-        ("HockeyMonkey", SkinType.IAPItem, "$0.99"), ("BathtubBob", SkinType.IAPItem, "$0.99"),
-        ("Snowman", SkinType.GameItem, "400"), ("CatOnAPlane", SkinType.IAPItem, "$0.99"),
-        ("RoadWorker", SkinType.GameItem, "500"), ("PartyBoy", SkinType.GameItem, "500"),
-        ("DesertPirate", SkinType.GameItem, "300"), ("Panda", SkinType.GameItem, "500"),
-        ("ManInABox", SkinType.IAPItem, "$0.99"), ("CamelRider", SkinType.GameItem, "500"),
-        ("BullRider", SkinType.GameItem, "300"), ("GeekySurfer", SkinType.AchievementItem, "1000"),
-        ("Android", SkinType.AchievementItem, "2000"), ("Chicken", SkinType.IAPItem, "$0.99"),
-        ("PoolPartyPig", SkinType.IAPItem, "$1.99"), ("ComingSoonA", SkinType.ComingSoon, ""),
-        ("ComingSoonB", SkinType.ComingSoon, ""),
+        ("SledKid", 0, SkinType.DefaultSkin, ""), ("Random", 1, SkinType.RandomGameItem, ""),
+        ("ManInABox", 14, SkinType.IAPItem, "$0.99"), ("Chicken", 19, SkinType.IAPItem, "$0.99"),
+        ("WhaleSailor", 25, SkinType.GameItem, "400"), ("Panda", 13, SkinType.GameItem, "500"),
+        ("PsyFly", 23, SkinType.GameItem, "300"), ("DesertPirate", 12, SkinType.GameItem, "300"),
+        ("BlackNinja", 26, SkinType.GameItem, "500"), ("BathtubBob", 7, SkinType.IAPItem, "$0.99"),
+        ("GingerCandyman", 24, SkinType.GameItem, "400"), ("Rapper", 30, SkinType.GameItem, "300"),
+        ("DoorSlider", 3, SkinType.GameItem, "300"), ("CouchSurfer", 22, SkinType.GameItem, "250"),
+        ("Snowman", 8, SkinType.GameItem, "400"), ("SledgeGirl", 4, SkinType.GameItem, "250"),
+        ("CamelRider", 15, SkinType.GameItem, "500"), ("Giraffe", 5, SkinType.IAPItem, "$0.99"),
+        ("CatOnAPlane", 9, SkinType.IAPItem, "$0.99"), ("RocketFrog", 2, SkinType.GameItem, "300"),
+        ("TheKing", 31, SkinType.GameItem, "500"), ("GeekySurfer", 17, SkinType.AchievementItem, "1000"),
+        ("SugarRushGirl", 35, SkinType.GameItem, "400"), ("GoldMiner", 29, SkinType.IAPItem, "$1.99"),
+        ("Popcorn", 28, SkinType.GameItem, "250"), ("BullRider", 16, SkinType.GameItem, "300"),
+        ("RoadWorker", 10, SkinType.GameItem, "500"), ("PartyBoy", 11, SkinType.GameItem, "500"),
+        ("Platypus", 21, SkinType.GameItem, "400"), ("PartyGirl", 32, SkinType.GameItem, "300"),
+        ("Confectioner", 27, SkinType.GameItem, "400"), ("Android", 18, SkinType.AchievementItem, "2000"),
+        ("HockeyMonkey", 6, SkinType.IAPItem, "$0.99"), ("PoolPartyPig", 20, SkinType.IAPItem, "$1.99"),
+        ("SheRobot", 33, SkinType.ComingSoon, ""), ("CyclopBot", 34, SkinType.ComingSoon, ""),
     };
 
-    // The prize machine's characters: skin position, theme, rarity, theme opener. Every theme has an
-    // opener, a common and a rare one, so each raffle finds a character.
-    static readonly (int skin, Theme theme, Rarity rarity, bool opener)[] Prizes =
+    // The prize machine's characters: skin name, theme, rarity, theme opener. Every theme has an opener, a
+    // common and a rare one, so each raffle finds a character.
+    static readonly (string skin, Theme theme, Rarity rarity, bool opener)[] Prizes =
     {
-        (8, Theme.Snow, Rarity.Common, true), (4, Theme.Snow, Rarity.Common, false), (6, Theme.Snow, Rarity.Rare, false),
-        (15, Theme.Desert, Rarity.Common, true), (12, Theme.Desert, Rarity.Common, false), (5, Theme.Desert, Rarity.Rare, false),
-        (11, Theme.Disco, Rarity.Common, true), (2, Theme.Disco, Rarity.Common, false), (9, Theme.Disco, Rarity.Rare, false),
-        (13, Theme.Candy, Rarity.Common, true), (3, Theme.Candy, Rarity.Common, false), (14, Theme.Candy, Rarity.Rare, false),
-        (10, Theme.Robot, Rarity.Common, true), (16, Theme.Robot, Rarity.Common, false), (7, Theme.Robot, Rarity.Rare, false),
+        ("Snowman", Theme.Snow, Rarity.Common, true), ("SledgeGirl", Theme.Snow, Rarity.Common, false), ("HockeyMonkey", Theme.Snow, Rarity.Rare, false),
+        ("CamelRider", Theme.Desert, Rarity.Common, true), ("DesertPirate", Theme.Desert, Rarity.Common, false), ("Giraffe", Theme.Desert, Rarity.Rare, false),
+        ("PartyBoy", Theme.Disco, Rarity.Common, true), ("RocketFrog", Theme.Disco, Rarity.Common, false), ("CatOnAPlane", Theme.Disco, Rarity.Rare, false),
+        ("Panda", Theme.Candy, Rarity.Common, true), ("DoorSlider", Theme.Candy, Rarity.Common, false), ("ManInABox", Theme.Candy, Rarity.Rare, false),
+        ("RoadWorker", Theme.Robot, Rarity.Common, true), ("BullRider", Theme.Robot, Rarity.Common, false), ("BathtubBob", Theme.Robot, Rarity.Rare, false),
     };
 
     // The strip presets: type, colour, icon, text (CoinsToGo and CoinsEarned put the number before it;
@@ -101,11 +111,11 @@ public static class GameScenes
 
         BuildTextures();
         WeatherManager weather = Make("Weather", null).AddComponent<WeatherManager>();
-        weather.snowWeather = Make("SnowWeather", weather.transform, typeof(ParticleSystem));
-        weather.desertWeather = Make("DesertWeather", weather.transform, typeof(ParticleSystem));
-        weather.discoWeather = Make("DiscoWeather", weather.transform, typeof(ParticleSystem));
-        weather.candyWeather = Make("CandyWeather", weather.transform, typeof(ParticleSystem));
-        weather.robotWeather = Make("RobotWeather", weather.transform, typeof(ParticleSystem));
+        weather.snowWeather = Effect("SnowWeather", weather.transform, "snow_weather");
+        weather.desertWeather = Effect("DesertWeather", weather.transform, "desert_weather");
+        weather.discoWeather = Effect("DiscoWeather", weather.transform, "disco_weather");
+        weather.candyWeather = Effect("CandyWeather", weather.transform, "candy_weather");
+        weather.robotWeather = Effect("RobotWeather", weather.transform, "robot_weather");
         Make("Collectables", null).AddComponent<CollectablesManager>();
         EarnCoinsAnimationManager earn = Make("EarnCoins", null).AddComponent<EarnCoinsAnimationManager>();
         earn.coins = new List<EarnCoinAnimation>();
@@ -196,17 +206,17 @@ public static class GameScenes
     static PlayerManager BuildPlayer()
     {
         PlayerManager player = Make("Player", null).AddComponent<PlayerManager>();
-        player.characters = new List<GameObject>();
+        player.characters = new List<GameObject>(new GameObject[Skins.Length]);
         foreach (var skin in Skins)
         {
-            player.characters.Add(Make(skin.name, player.transform, typeof(MeshRenderer)));
+            player.characters[skin.id] = Make(skin.name, player.transform, typeof(MeshRenderer));
         }
         Buffers buffers = Make("Buffers", null).AddComponent<Buffers>();
-        buffers.snow_Buffer = Make("SnowBuffer", buffers.transform, typeof(ParticleSystem));
-        buffers.desert_Buffer = Make("DesertBuffer", buffers.transform, typeof(ParticleSystem));
-        buffers.disco_Buffer = Make("DiscoBuffer", buffers.transform, typeof(ParticleSystem));
-        buffers.candy_Buffer = Make("CandyBuffer", buffers.transform, typeof(ParticleSystem));
-        buffers.robot_Buffer = Make("RobotBuffer", buffers.transform, typeof(ParticleSystem));
+        buffers.snow_Buffer = Effect("SnowBuffer", buffers.transform, "snow_buffer");
+        buffers.desert_Buffer = Effect("DesertBuffer", buffers.transform, "desert_buffer");
+        buffers.disco_Buffer = Effect("DiscoBuffer", buffers.transform, "disco_buffer");
+        buffers.candy_Buffer = Effect("CandyBuffer", buffers.transform, "candy_buffer");
+        buffers.robot_Buffer = Effect("RobotBuffer", buffers.transform, "robot_buffer");
         player.buffersScript = buffers;
         return player;
     }
@@ -244,6 +254,7 @@ public static class GameScenes
         StripCharacter character = Make("StripCharacterChicken", manager.transform).AddComponent<StripCharacter>();
         character.characterStripProductEnum = IAPProductEnum.Chicken;
         character.characterStripIndex = chicken;
+        character.defaultPrice = Skins[chicken].price;
         character.characterModel = Make("StripChickenModel", character.transform, typeof(MeshRenderer));
         character.characterModel.SetActive(false);
         manager.stripCharacters.Add(character);
@@ -349,13 +360,13 @@ public static class GameScenes
         };
         skin.skinInfo = new SSSkin.SSSkinInfo
         {
-            skinIndex = index, skinType = def.type,
+            skinIndex = def.id, skinType = def.type,
             skinLock = new SSSkin.SSSkinLockInfo { locked = def.type == SkinType.AchievementItem },
             title = new SSSkin.SSSkinTextInfo { isActive = true, text = AddSpaceToString.AddSpacesToSentence(def.name, true) },
             description = new SSSkin.SSSkinDescriptionInfo { isActive = true, text = description },
             currency = new SSSkin.SSSkinCurrencyInfo
             {
-                isActive = def.price != "", text = def.price, currencyImage = def.type == SkinType.IAPItem ? null : coin
+                isActive = def.price != "" && def.type != SkinType.IAPItem, text = def.price, currencyImage = coin
             },
         };
         skin.priceString = def.price;
@@ -405,10 +416,9 @@ public static class GameScenes
         GameObject holder = Make("PrizeCharacters", root.transform);
         foreach (var p in Prizes)
         {
-            string name = Skins[p.skin].name;
-            PrizeCharacter character = Make("Prize" + name, holder.transform, typeof(MeshRenderer)).AddComponent<PrizeCharacter>();
-            character.identifier = (IAPProductEnum)Enum.Parse(typeof(IAPProductEnum), name);
-            character.storeIndex = p.skin + 1;
+            PrizeCharacter character = Make("Prize" + p.skin, holder.transform, typeof(MeshRenderer)).AddComponent<PrizeCharacter>();
+            character.identifier = (IAPProductEnum)Enum.Parse(typeof(IAPProductEnum), p.skin);
+            character.storeIndex = Array.FindIndex(Skins, s => s.name == p.skin) + 1;
             character.theme = p.theme;
             character.rarity = p.rarity;
             character.themeOpener = p.opener;
@@ -463,6 +473,14 @@ public static class GameScenes
         {
             go.transform.SetParent(parent, false);
         }
+        return go;
+    }
+
+    // A particle effect, drawn as a picture named after it (e.g. snow_weather) so that show lists it while on.
+    static GameObject Effect(string name, Transform parent, string art)
+    {
+        GameObject go = Make(name, parent, typeof(ParticleSystem));
+        go.AddComponent<RawImage>().texture = new Texture2D(art);
         return go;
     }
 

@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    const string Usage = "commands: wait <seconds> | click <object name> | key <KeyCode> | focus <on|off> | dialog | show | quit";
+    const string Usage = "commands: wait <seconds> | click <object name> | key <KeyCode> | focus <on|off> | net <on|off> | dialog | show | quit";
     const double FrameSeconds = 1.0 / 60.0;
 
     static string shownLoading;
@@ -21,13 +21,15 @@ public static class Program
     {
         string data = "device-data";
         string server = null;
+        bool cockpit = true;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
             else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+            else if (args[i] == "--no-cockpit") cockpit = false;
             else
             {
-                Console.Error.WriteLine("usage: Example [--data DIR] [--server URL]");
+                Console.Error.WriteLine("usage: Example [--data DIR] [--server URL] [--no-cockpit]");
                 return 2;
             }
         }
@@ -42,10 +44,11 @@ public static class Program
         {
             CockpitSettings.Instance.localURL = server.EndsWith("/") ? server : server + "/";
         }
+        CockpitSettings.Instance.Enabled &= cockpit;
         Screen.width = 720;
         Screen.height = 1280;
 
-        Console.WriteLine("Device data: " + data + ", server: " + CockpitSettings.Instance.localURL);
+        Console.WriteLine("Device data: " + data + ", server: " + CockpitSettings.Instance.localURL + (cockpit ? "" : ", Cockpit disabled"));
         GameScenes.Register();
         SceneManager.LoadScene("Loading");
 
@@ -89,6 +92,12 @@ public static class Program
                 if (arg != "on" && arg != "off") break;
                 Engine.SetFocus(arg == "on");
                 Console.WriteLine("focus " + arg);
+                return true;
+            case "net":
+                if (arg != "on" && arg != "off") break;
+                // The phone's own switch: what the game reads as being online or not.
+                Application.internetReachability = arg == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                Console.WriteLine("internet " + arg);
                 return true;
             case "dialog":
                 Console.WriteLine(DeviceServices.PressDialogButton() ? "pressed the dialog's button" : "no dialog is open");

@@ -115,9 +115,10 @@ public class SSSkin : MonoBehaviour
             SSSkin_Scale.canScale = false;
         }
 
+        // Locked until owned: SSManager unlocks the owned skins when the store opens.
         if (SSSkin_SkinLock != null)
         {
-            SSSkin_SkinLock.SetSkinLock(skinInfo.skinLock.locked);
+            SSSkin_SkinLock.SetSkinLock(true);
         }
     }
 

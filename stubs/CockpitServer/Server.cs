@@ -17,7 +17,9 @@ namespace CockpitServer
         delegate JObject Handler(Match path, JObject body);
 
         readonly HttpListener listener = new HttpListener();
-        readonly JObject data;
+        JObject data;
+        readonly string dataFile;
+        DateTime dataTime;
         readonly List<(string Method, Regex Path, bool Auth, Handler Handle)> routes;
         readonly Dictionary<string, int> devices = new Dictionary<string, int>();
         readonly Dictionary<string, int> gameIds = new Dictionary<string, int>();
@@ -42,7 +44,11 @@ namespace CockpitServer
 
         public Server(int port) : this(port, (JObject)null) { }
 
-        public Server(int port, string dataFile) : this(port, dataFile == null ? new JObject() : JObject.Parse(File.ReadAllText(dataFile))) { }
+        public Server(int port, string dataFile) : this(port, dataFile == null ? new JObject() : JObject.Parse(File.ReadAllText(dataFile)))
+        {
+            this.dataFile = dataFile;
+            if (dataFile != null) dataTime = File.GetLastWriteTimeUtc(dataFile);
+        }
 
         public Server(int port, JObject data)
         {
@@ -116,6 +122,7 @@ namespace CockpitServer
             JObject answer;
             lock (this)
             {
+                Reload();
                 Requests.Add(method + " " + path);
                 answer = Route(method, path, request.Headers["auth"], body, out code);
             }
@@ -154,6 +161,15 @@ namespace CockpitServer
             }
             code = 404;
             return Reply("error", "Not found: " + method + " " + path);
+        }
+
+        // Reads the --data file again when it has changed, so what the server hands out can be edited while it runs.
+        void Reload()
+        {
+            if (dataFile == null || File.GetLastWriteTimeUtc(dataFile) == dataTime) return;
+            dataTime = File.GetLastWriteTimeUtc(dataFile);
+            try { data = JObject.Parse(File.ReadAllText(dataFile)); }
+            catch (Exception e) { Console.Error.WriteLine("CockpitServer: " + dataFile + " not read again - " + e.Message); }
         }
 
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }

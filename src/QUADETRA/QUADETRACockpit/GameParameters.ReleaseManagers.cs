@@ -9,7 +9,7 @@ namespace QUADETRA.QUADETRACockpit
 	/// <summary>
 	/// Release managers: server-kept tables copied into the local database. An element is
 	/// {"name":"Table","version":2,"rows":[{"id":1,"coins":50},…]}; a table newer than its stored
-	/// version gets its rows replaced (the table is made if missing: an "id" column is the integer
+	/// version is made again with that version's columns and rows (an "id" column is the integer
 	/// primary key, the others keep the values' own types) and then stores the new version.
 	/// </summary>
 	public partial class GameParameters
@@ -29,9 +29,9 @@ namespace QUADETRA.QUADETRACockpit
 						Name = (string)t["name"],
 						Version = (int)t["version"],
 						Rows = rows.Count,
-						Create = "CREATE TABLE IF NOT EXISTS " + name + "(" + (columns.Count == 0 ? "id INTEGER PRIMARY KEY" :
+						Create = "CREATE TABLE " + name + "(" + (columns.Count == 0 ? "id INTEGER PRIMARY KEY" :
 							string.Join(",", columns.Select(c => Quote(c) + (c == "id" ? " INTEGER PRIMARY KEY" : "")))) + ")",
-						Delete = "DELETE FROM " + name,
+						Drop = "DROP TABLE IF EXISTS " + name,
 						Insert = "INSERT INTO " + name + "(" + string.Join(",", columns.Select(Quote)) + ") VALUES " +
 							string.Join(",", rows.Select(r => "(" + string.Join(",", columns.Select(c => "?")) + ")")),
 						Values = rows.SelectMany(r => columns.Select(c => Value(r[c]))).ToArray()
@@ -60,9 +60,9 @@ namespace QUADETRA.QUADETRACockpit
 					counter = CheckReleaseManagerCounter(counter, callback);
 				};
 				// Tallador runs each statement on its own thread, so each one waits for the one before.
-				db.ExecuteNonQuery(table.Create, delegate(int created)
+				db.ExecuteNonQuery(table.Drop, delegate(int dropped)
 				{
-					db.ExecuteNonQuery(table.Delete, delegate(int deleted)
+					db.ExecuteNonQuery(table.Create, delegate(int created)
 					{
 						if (table.Rows == 0)
 						{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using QUADETRA.QUADETRACockpit;
+using QUADETRA.QUADETRALogger;
 using StandIns;
 
 namespace QUADETRA.QUADETRANative
@@ -42,6 +43,7 @@ namespace QUADETRA.QUADETRANative
 		public static void Unschedule()
 		{
 			DeviceServices.CancelAllNotifications();
+			Logger.d(Logger.Type.Cockpit, "Local notifications cancelled");
 		}
 
 		/// <summary>
