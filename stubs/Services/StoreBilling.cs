@@ -28,11 +28,13 @@ namespace StandIns
 		{
 			Purchases.Add(productId);
 			var paid = AnswersPaid;
+			Console.WriteLine("Store: purchase " + productId + (paid ? " paid" : " unpaid"));
 			Engine.NextFrame(() => done(paid));
 		}
 
 		public static void Restore(Action<List<string>> done)
 		{
+			Console.WriteLine("Store: restore found nothing");
 			done(new List<string>());
 		}
 
