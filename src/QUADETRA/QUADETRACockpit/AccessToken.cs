@@ -88,17 +88,9 @@ namespace QUADETRA.QUADETRACockpit
 			long expiration = 0;
 			try
 			{
-				if (response == null || response.StatusCode != 200)
-				{
-					throw new Exception(response == null ? "no response" : response.Message);
-				}
-				JObject json = CockpitHttp.ParseJson(response.DataAsText);
-				if (!CockpitHttp.RequestSucceeded(json))
-				{
-					throw new Exception((string)json["message"]);
-				}
-				expiration = (long)json["data"]["expirationDate"];
-				token = (string)json["data"]["token"];
+				JToken data = CockpitAnswer.Data(response);
+				expiration = (long)data["expirationDate"];
+				token = (string)data["token"];
 				CockpitPrefs.AccessToken = token;
 				CockpitPrefs.AccessTokenExpirationDate = expiration;
 			}

@@ -38,16 +38,7 @@ namespace QUADETRA.QUADETRACockpit
 				}
 				try
 				{
-					if (response == null || response.StatusCode != 200)
-					{
-						throw new Exception(response == null ? "no response" : response.Message);
-					}
-					JObject json = CockpitHttp.ParseJson(response.DataAsText);
-					if (!CockpitHttp.RequestSucceeded(json))
-					{
-						throw new Exception((string)json["message"]);
-					}
-					JToken data = json["data"];
+					JToken data = CockpitAnswer.Data(response);
 					CockpitPrefs.GameId = (int)data["id"];
 					CockpitPrefs.GameName = Str(data["name"]);
 					CockpitPrefs.GameDisplayName = Str(data["displayName"]);

@@ -24,16 +24,8 @@ namespace QUADETRA.QUADETRAPromotion
 				AccessToken.Rejected(response);
 				try
 				{
-					if (response == null || response.StatusCode != 200)
-					{
-						throw new Exception(response == null ? "no response" : response.Message);
-					}
-					JObject json = CockpitHttp.ParseJson(response.DataAsText);
-					if (!CockpitHttp.RequestSucceeded(json))
-					{
-						throw new Exception((string)json["message"]);
-					}
-					CockpitPrefs.PromotionsLastUpdated = (long)json["data"]["lastUpdated"];
+					JToken data = CockpitAnswer.Data(response);
+					CockpitPrefs.PromotionsLastUpdated = (long)data["lastUpdated"];
 				}
 				catch (Exception e)
 				{
