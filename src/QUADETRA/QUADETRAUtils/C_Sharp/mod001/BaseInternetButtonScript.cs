@@ -1,4 +1,3 @@
-using UnityEngine;
 using QUADETRA.QUADETRACockpit;
 
 namespace QUADETRA.QUADETRAUtils.C_Sharp.mod001
@@ -7,9 +6,9 @@ namespace QUADETRA.QUADETRAUtils.C_Sharp.mod001
 	/// A button whose action needs the internet: offline, a click shows the no-connection dialog
 	/// instead.
 	/// </summary>
-	public class BaseInternetButtonScript : MonoBehaviour
+	public class BaseInternetButtonScript : BaseButtonScript
 	{
-		public void ButtonClicked()
+		public override void ButtonClicked()
 		{
 			if (Utils.IsOnline)
 			{
@@ -19,10 +18,6 @@ namespace QUADETRA.QUADETRAUtils.C_Sharp.mod001
 			{
 				Cockpit.ShowNoConnectivityDialog(null);
 			}
-		}
-
-		protected virtual void ButtonClickAction()
-		{
 		}
 	}
 }
