@@ -75,9 +75,8 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public int PlayCount { get; private set; }
 
-		public void Play() { isPlaying = true; PlayCount++; }
+		public void Play() => isPlaying = true;
 		public void Stop() => isPlaying = false;
 	}
 
@@ -127,21 +126,18 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public int width { get; set; }
-		public int height { get; set; }
 	}
 
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(string name) { this.name = name; }
 	}
 
 	public class Sprite : Object
 	{
-		public Rect rect { get; set; }
+		public Vector2 size { get; set; }
 
 		public Sprite() : this(null) { }
-		public Sprite(string name, float width = 100f, float height = 100f) { this.name = name; rect = new Rect(0f, 0f, width, height); }
+		public Sprite(string name, float width = 100f, float height = 100f) { this.name = name; size = new Vector2(width, height); }
 	}
 }

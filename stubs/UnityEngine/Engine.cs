@@ -340,9 +340,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour b, string method) =>
 			invokes.RemoveAll(i => ReferenceEquals(i.owner, b) && (method == null || i.method == method));
 
-		internal static bool IsInvoking(MonoBehaviour b, string method) =>
-			invokes.Exists(i => ReferenceEquals(i.owner, b) && i.method == method);
-
 		static void RunInvokes()
 		{
 			foreach (var i in invokes.ToArray())
@@ -397,7 +394,6 @@ namespace UnityEngine
 				if (!more) { c.stack.Pop(); continue; }
 				var y = e.Current;
 				if (y is IEnumerator inner) { c.stack.Push(inner); continue; }
-				if (y is WaitForSeconds w) c.resumeAt = Time.now + w.seconds;
 				c.wait = y;
 				return;
 			}
@@ -406,7 +402,6 @@ namespace UnityEngine
 
 		static bool Ready(Coroutine c) => c.wait switch
 		{
-			WaitForSeconds _ => Time.now + Epsilon >= c.resumeAt,
 			AsyncOperation op => op.isDone,
 			Coroutine other => other.done,
 			_ => true,

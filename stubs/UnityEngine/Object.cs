@@ -48,14 +48,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var list = new List<T>();
-			foreach (var go in Engine.Live())
-				foreach (var c in go.components)
-					if (c is T t && !c.destroyed) list.Add(t);
-			return list.ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -98,26 +90,17 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, true, repeatRate);
 		public void CancelInvoke() => Engine.CancelInvoke(this, null);
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) { if (routine is not null) routine.done = true; }
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 	}
 
 	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
-		internal double resumeAt;
 		internal int lastFrame;
 		internal bool done;
 	}

@@ -42,12 +42,11 @@ namespace UnityEngine.UI
 	public class Image : Graphic
 	{
 		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
 
 		// Sizes the rect to the sprite's own size.
 		public void SetNativeSize()
 		{
-			if (sprite is not null && transform is RectTransform rect) rect.sizeDelta = sprite.rect.size;
+			if (sprite is not null && transform is RectTransform rect) rect.sizeDelta = sprite.size;
 		}
 	}
 
