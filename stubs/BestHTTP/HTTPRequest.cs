@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace BestHTTP
 {
-	public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+	public enum HTTPMethods { Get, Post, Put, Delete }
 
 	public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
 

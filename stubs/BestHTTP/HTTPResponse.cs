@@ -16,6 +16,5 @@ namespace BestHTTP
 		public string Message { get; }
 		public byte[] Data { get; }
 		public string DataAsText => Encoding.UTF8.GetString(Data);
-		public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
 	}
 }
