@@ -146,6 +146,23 @@ namespace Tests
 		});
 
 		[Fact]
+		public void AfterATimeoutFinishTheLateAnswersStillStoreTheGameParametersAndFinish() => Isolated.Run(() =>
+		{
+			var data = JObject.Parse("{'parameters':{'inGameParameters':{'lastUpdated':'100','data':{'g':{'c':{'name':'coins','value':'5'}}}},'releaseManagers':{'elements':[{'name':'Rewards','version':1,'rows':[{'id':1,'coins':50}]}]}}}");
+			var server = new CockpitServer.Server(CockpitServer.Server.FreePort(), data);
+			// Holding the server's lock holds its answers while frames of a second run loading to the controller's timeout.
+			lock (server)
+				Assert.True(Play.Start(server, () => Engine.RunFrame(1f)));
+			Assert.Equal(1, SignIn.Attempts);
+			GameServicesPrefs.DidFirstLogin = false; // the late Finished signs in again
+			Assert.True(Play.Until(() => SignIn.Attempts == 2));
+			Assert.Equal("5", InGameParameters.GetParam("coins"));
+			Assert.Equal("1:50", Tallador.Instance.ExecuteScalarSync("SELECT id || ':' || coins FROM Rewards"));
+			Assert.Empty(Engine.Exceptions);
+			server.Stop();
+		});
+
+		[Fact]
 		public void LeavingSchedulesNoticesAndHoldsLoadingReturningCancelsThemAndRefetchesUnlessBackFromActions()
 		{
 			Isolated.Run(() =>

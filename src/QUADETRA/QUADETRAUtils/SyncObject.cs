@@ -7,7 +7,8 @@ namespace QUADETRA.QUADETRAUtils
 	/// An object that gets ready in steps: Instance makes it, runs Init() then AcquireData(); each
 	/// finished step counts stepsToInitialize down and OnInitialized is raised when it reaches zero.
 	/// Steps that finish while Instance is still making the object raise it on the next frame, so
-	/// that callers hold the instance before their handlers run.
+	/// that callers hold the instance before their handlers run. A handler added once the object is
+	/// initialized runs at once.
 	/// </summary>
 	public class SyncObject<T> where T : SyncObject<T>, new()
 	{
@@ -16,7 +17,23 @@ namespace QUADETRA.QUADETRAUtils
 		internal static bool creating;
 		private readonly object stepsLock = new object();
 
-		public static event Action OnInitialized;
+		private static Action onInitialized;
+
+		public static event Action OnInitialized
+		{
+			add
+			{
+				onInitialized += value;
+				if (instance != null && instance.Initialized)
+				{
+					value();
+				}
+			}
+			remove
+			{
+				onInitialized -= value;
+			}
+		}
 
 		protected int stepsToInitialize;
 
@@ -100,7 +117,7 @@ namespace QUADETRA.QUADETRAUtils
 				Loom.DispatchToMainThread(RaiseInitialized);
 				return;
 			}
-			Action handlers = OnInitialized;
+			Action handlers = onInitialized;
 			if (handlers != null)
 			{
 				handlers();
