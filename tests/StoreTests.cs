@@ -196,6 +196,26 @@ namespace Tests
 		});
 
 		[Fact]
+		public void RestoreFindsAPaidPurchaseAndMakesTheGameAdsFreeAgain() => Isolated.Run(() =>
+		{
+			Assert.True(Play.Start(null));
+			ToGameOver();
+			StoreBilling.AnswersPaid = true;
+			OpenStore();
+			Arrow("StoreRightArrow", 2);
+			Assert.True(Engine.Click("StoreBuyButton"));
+			Play.Seconds(0.1f);
+			Assert.True(Cockpit.AdsFree);
+			CockpitPrefs.AdsFree = false;
+			Assert.True(Engine.Click("StoreCloseButton"));
+			Assert.True(Engine.Click("SettingsButton"));
+			Assert.True(Engine.Click("RestoreButton"));
+			Assert.True(CockpitPrefs.RestoredIAP);
+			Assert.True(Cockpit.AdsFree);
+			Assert.Empty(Engine.Exceptions);
+		});
+
+		[Fact]
 		public void SettingsOpenToggleSoundForTheNextStartAndClose()
 		{
 			Isolated.Run(() =>

@@ -1,4 +1,5 @@
-// Stand-in for the app store's billing service: knows only the prices a test gives it and answers unpaid.
+// Stand-in for the app store's billing service: knows only the prices a test gives it and answers unpaid;
+// restore answers the products it answered paid for.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,6 +11,7 @@ namespace StandIns
 		public static Dictionary<string, string> Prices = new Dictionary<string, string>();
 		public static bool AnswersPaid;
 		public static List<string> Purchases = new List<string>();
+		static readonly HashSet<string> paidFor = new HashSet<string>();
 
 		public static void RequestPrices(IEnumerable<string> productIds, Action<Dictionary<string, string>> done)
 		{
@@ -28,14 +30,18 @@ namespace StandIns
 		{
 			Purchases.Add(productId);
 			var paid = AnswersPaid;
+			if (paid)
+			{
+				paidFor.Add(productId);
+			}
 			Console.WriteLine("Store: purchase " + productId + (paid ? " paid" : " unpaid"));
 			Engine.NextFrame(() => done(paid));
 		}
 
 		public static void Restore(Action<List<string>> done)
 		{
-			Console.WriteLine("Store: restore found nothing");
-			done(new List<string>());
+			Console.WriteLine("Store: restore found " + (paidFor.Count == 0 ? "nothing" : string.Join(" ", paidFor)));
+			done(new List<string>(paidFor));
 		}
 
 		public static void Reset()
