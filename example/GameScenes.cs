@@ -134,8 +134,9 @@ public static class GameScenes
         ui.coinText = Label("Coins", ui.transform, "0");
         game.GameUIScript = ui;
 
-        // The game-over screen starts hidden: ResetGame only hides it once it has been shown.
-        GameObject over = Make("Gameover", null);
+        // The game-over screen starts hidden: ResetGame only hides it once it has been shown. It and the
+        // strips sit under GameUI, which the gift, prize machine, store and settings screens hide: no click under them.
+        GameObject over = Make("Gameover", ui.transform);
         over.SetActive(false);
         Gameover gameover = over.AddComponent<Gameover>();
         gameover.playButton = Btn("PlayButton", over.transform, "btn_play", game.ResetGame);
@@ -158,7 +159,7 @@ public static class GameScenes
         SetField(record, "newRecordImage", recordImage);
         game.NewRecordScript = record;
 
-        BuildStrips();
+        BuildStrips(ui.transform);
         game.SkinStoreScript = store = BuildStore(camera);
         BuildPrizeMachine();
         BuildGift();
@@ -222,9 +223,9 @@ public static class GameScenes
     }
 
     // StripManager on an object live at load; four slots with the children Strip.Awake looks up by name.
-    static void BuildStrips()
+    static void BuildStrips(Transform parent)
     {
-        StripManager manager = Make("Strips", null).AddComponent<StripManager>();
+        StripManager manager = Make("Strips", parent).AddComponent<StripManager>();
         manager.stripPresetsList = new List<StripManager.StripPreset>();
         foreach (var p in StripPresets)
         {

@@ -283,6 +283,7 @@ namespace Tests
 			Assert.Equal(coins.ToString(), Play.Text("GiftCoins"));
 			Click("GiftButton");
 			Assert.False(On("GiftButton"));
+			Assert.False(Engine.Click("Strip3") || Engine.Click("GiftButton"));
 			Play.Seconds(1.75f);
 			int gift = GamePrefs.GetCoins() - coins;
 			Assert.Equal("+" + gift, Play.Text("GiftEarnedCoins"));
