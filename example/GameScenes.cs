@@ -24,9 +24,9 @@ public static class GameScenes
     // position -> product), the prize characters' storeIndex - 1 and the strip character read; id is the
     // skin's skinIndex, which SSCustomActionButton buys by (skinIndex -> product), the active-skin pref keeps
     // and the player's characters are indexed by: the two tables list the same products in these two orders,
-    // but for the coming-soon skins, which come last (the slider's right arrow and drag stop before the first
-    // one), and GeekySurfer and GoldMiner, which take their places. price is coins for a game item, the coins
-    // to hold for an achievement, the default local price for an IAP item (shown on the buy button only).
+    // the coming-soon skins last (the slider's right arrow and drag stop before the first one). price is coins
+    // for a game item, the coins to hold for an achievement, the default local price for an IAP item (shown on
+    // the buy button only).
     static readonly (string name, int id, SkinType type, string price)[] Skins =
     {
         ("SledKid", 0, SkinType.DefaultSkin, ""), ("Random", 1, SkinType.RandomGameItem, ""),
@@ -39,14 +39,14 @@ public static class GameScenes
         ("Snowman", 8, SkinType.GameItem, "400"), ("SledgeGirl", 4, SkinType.GameItem, "250"),
         ("CamelRider", 15, SkinType.GameItem, "500"), ("Giraffe", 5, SkinType.IAPItem, "$0.99"),
         ("CatOnAPlane", 9, SkinType.IAPItem, "$0.99"), ("RocketFrog", 2, SkinType.GameItem, "300"),
-        ("TheKing", 31, SkinType.GameItem, "500"), ("GeekySurfer", 17, SkinType.AchievementItem, "1000"),
-        ("SugarRushGirl", 35, SkinType.GameItem, "400"), ("GoldMiner", 29, SkinType.IAPItem, "$1.99"),
+        ("TheKing", 31, SkinType.GameItem, "500"), ("SheRobot", 33, SkinType.AchievementItem, "1000"),
+        ("SugarRushGirl", 35, SkinType.GameItem, "400"), ("CyclopBot", 34, SkinType.IAPItem, "$1.99"),
         ("Popcorn", 28, SkinType.GameItem, "250"), ("BullRider", 16, SkinType.GameItem, "300"),
         ("RoadWorker", 10, SkinType.GameItem, "500"), ("PartyBoy", 11, SkinType.GameItem, "500"),
         ("Platypus", 21, SkinType.GameItem, "400"), ("PartyGirl", 32, SkinType.GameItem, "300"),
         ("Confectioner", 27, SkinType.GameItem, "400"), ("Android", 18, SkinType.AchievementItem, "2000"),
         ("HockeyMonkey", 6, SkinType.IAPItem, "$0.99"), ("PoolPartyPig", 20, SkinType.IAPItem, "$1.99"),
-        ("SheRobot", 33, SkinType.ComingSoon, ""), ("CyclopBot", 34, SkinType.ComingSoon, ""),
+        ("GeekySurfer", 17, SkinType.ComingSoon, ""), ("GoldMiner", 29, SkinType.ComingSoon, ""),
     };
 
     // The prize machine's characters: skin name, theme, rarity, theme opener. Every theme has an opener, a

@@ -325,6 +325,7 @@ namespace Tests
 		public void LocalPricesReplaceTheDefaultsOfTheirProducts() => Isolated.Run(() =>
 		{
 			StoreBilling.Prices["com.sledrun.chicken"] = "1,09 €";
+			StoreBilling.Prices["com.sledrun.cyclopbot"] = "$2.49";
 			var server = Start();
 			StoreBilling.Prices["com.sledrun.chicken"] = "9,99 €";
 			StoreBilling.Prices["com.sledrun.poolpartypig"] = "2,29 €";
@@ -337,6 +338,8 @@ namespace Tests
 			foreach (SSSkin skin in Store.skinsOrder)
 				if (skin != offered)
 					Assert.True(skin.priceString == "" || skin.priceString.StartsWith("$") || int.TryParse(skin.priceString, out _), skin.priceString);
+			Store.SetSkinInformation(23);
+			Assert.Equal("Cyclop Bot $2.49", Play.Text("StoreSkinTitle") + " " + Play.Text("StoreBuyPrice"));
 			Assert.Equal("$1.99", Store.skinsOrder.Find(s => s.skinInfo.title.text == "Pool Party Pig").priceString);
 			Assert.Empty(Engine.Exceptions);
 			server.Stop();

@@ -15,7 +15,7 @@ namespace Tests
 	public class StoreTests
 	{
 		// Store positions in GameScenes: 0 Sled Kid, 1 Random, 2 Man In A Box (IAP), 4 Whale Sailor (400 coins),
-		// 5 Panda (500 coins), 23 Gold Miner (IAP, double coins), 33 Pool Party Pig, then two coming-soon skins.
+		// 5 Panda (500 coins), 23 Cyclop Bot (IAP), 33 Pool Party Pig, then two coming-soon skins.
 		const string Device = "store-tests-device";
 
 		static bool On(string name) => GameObject.Find(name) != null;
@@ -172,26 +172,22 @@ namespace Tests
 
 			StoreBilling.AnswersPaid = true;
 			Arrow("StoreRightArrow", 21);
-			Assert.Equal("Gold Miner", Play.Text("StoreSkinTitle"));
+			Assert.Equal("Cyclop Bot", Play.Text("StoreSkinTitle"));
 			Assert.True(Engine.Click("StoreBuyButton"));
 			Play.Seconds(0.1f);
-			Assert.Equal(IAPAndroidProductIdDict.ProductEnumToProductId[IAPProductEnum.GoldMiner], StoreBilling.Purchases[1]);
+			Assert.Equal(IAPAndroidProductIdDict.ProductEnumToProductId[IAPProductEnum.CyclopBot], StoreBilling.Purchases[1]);
 			Assert.False(On("PleaseWaitText"));
 			Assert.True(On("StorePlayButton"));
 			Assert.Equal("2/33", Play.Text("OwnedSkins"));
 			Assert.True(Cockpit.AdsFree);
 
-			// The random item plays one of the owned skins; Gold Miner's coins count double.
+			// The random item plays one of the owned skins.
 			Arrow("StoreLeftArrow", 22);
 			Assert.Equal("Random", Play.Text("StoreSkinTitle"));
 			Assert.True(Engine.Click("StorePlayButton"));
 			Assert.False(On("SkinStore"));
 			Play.Seconds(0.5f);
-			Assert.Contains(SingletonGO<GameManager>.Instance.PlayerManagerScript.GetPlayerName(), new[] { "Sled Kid", "Gold Miner" });
-			int coins = GamePrefs.GetCoins();
-			for (int i = 0; i < 600 && GamePrefs.GetCoins() == coins; i++)
-				Engine.RunFrame();
-			Assert.Equal(coins + 2, GamePrefs.GetCoins());
+			Assert.Contains(SingletonGO<GameManager>.Instance.PlayerManagerScript.GetPlayerName(), new[] { "Sled Kid", "Cyclop Bot" });
 			Assert.Empty(Engine.Exceptions);
 		});
 
