@@ -8,8 +8,6 @@ using DG.Tweening;
 public class SSSkinLock : MonoBehaviour
 {
     public Image SSSkinLock_Image;
-    [HideInInspector]
-    public bool SSSkinLock_Locked;
 
     public virtual void SetSkinLock(bool set)
     {
@@ -17,7 +15,6 @@ public class SSSkinLock : MonoBehaviour
         {
             SSSkinLock_Image = GetComponent<Image>();
         }
-        SSSkinLock_Locked = set;
         SSSkinLock_Image.enabled = set;
         SSSkinLock_Image.color = Color.white;
     }

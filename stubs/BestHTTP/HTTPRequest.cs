@@ -16,8 +16,6 @@ namespace BestHTTP
 
 	public class HTTPRequest
 	{
-		internal static readonly HttpRequestOptionsKey<TimeSpan> ConnectTimeoutKey = new HttpRequestOptionsKey<TimeSpan>("ConnectTimeout");
-
 		private readonly Uri uri;
 		private readonly HTTPMethods method;
 		private readonly OnRequestFinishedDelegate callback;
@@ -30,7 +28,8 @@ namespace BestHTTP
 			this.callback = callback;
 		}
 
-		public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(20);
+		// Connections take the shared client's limit (HTTPManager).
+		public TimeSpan ConnectTimeout { get; set; }
 		public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
 		public byte[] RawData { get; set; }
 		public HTTPRequestStates State { get; private set; }
@@ -60,7 +59,6 @@ namespace BestHTTP
 				try
 				{
 					using var message = new HttpRequestMessage(new HttpMethod(method.ToString().ToUpperInvariant()), uri);
-					message.Options.Set(ConnectTimeoutKey, ConnectTimeout);
 					if (RawData != null)
 					{
 						message.Content = new ByteArrayContent(RawData);
@@ -81,11 +79,6 @@ namespace BestHTTP
 				catch (OperationCanceledException)
 				{
 					state = HTTPRequestStates.TimedOut;
-				}
-				catch (HttpRequestException e) when (e.InnerException is TimeoutException)
-				{
-					state = HTTPRequestStates.ConnectionTimedOut;
-					error = e;
 				}
 				catch (Exception e)
 				{

@@ -35,8 +35,6 @@ namespace CockpitServer
         public readonly List<string> Requests = new List<string>();             // "METHOD path"
         public readonly Dictionary<string, long> Tokens = new Dictionary<string, long>(); // token → expiry (unix s)
         public readonly Dictionary<int, JObject> Users = new Dictionary<int, JObject>(); // id → last registration/update body
-        public readonly List<JObject> Updates = new List<JObject>();            // PUT bodies with "userId"
-        public readonly List<string> Deletes = new List<string>();              // "<userId>/<gameId>"
         public readonly List<JObject> LoginLogs = new List<JObject>();          // bodies with "userId", "gameId"
         public readonly List<JObject> PromotionLogs = new List<JObject>();      // bodies with "userId", "gameId"
         public int Registrations { get; private set; }                          // POST rest/users/ answered (new or known device)
@@ -227,19 +225,12 @@ namespace CockpitServer
             if (!Users.TryGetValue(id, out user)) return Reply("fail", "User not found");
             user.Merge(body);
             user["id"] = id;
-            var update = (JObject)body.DeepClone();
-            update["userId"] = id;
-            Updates.Add(update);
             return Reply("success", "User updated", user.DeepClone());
         }
 
         JObject DeleteData(Match m, JObject body)
         {
-            return ForUser(m, "User data deleted", () =>
-            {
-                Deletes.Add(m.Groups[1].Value + "/" + m.Groups[2].Value);
-                return null;
-            });
+            return ForUser(m, "User data deleted", () => null);
         }
 
         // Answers for a path "rest/users/<id>/games/<gid>/…": fail when the user is unknown, else success with what make() gives.

@@ -197,7 +197,7 @@ namespace DG.Tweening
 
 		internal static void Add(Tween tween)
 		{
-			if (updater == null) // first use, or the updater went with Engine.Reset()
+			if (updater == null) // first use
 			{
 				tweens.Clear();
 				var go = new GameObject("[DOTween]");

@@ -7,7 +7,6 @@ namespace StandIns
 {
 	public static class AdNetwork
 	{
-		public static bool InterstitialLoaded;
 		public static bool RewardedVideoLoaded;
 		public static bool BannerVisible;
 		public static List<string> Requests = new List<string>();
@@ -15,12 +14,7 @@ namespace StandIns
 		public static bool ShowInterstitial(string placement)
 		{
 			Requests.Add("interstitial:" + placement);
-			if (!InterstitialLoaded)
-			{
-				return false;
-			}
-			InterstitialLoaded = false;
-			return true;
+			return false;
 		}
 
 		public static void ShowBanner()
@@ -45,14 +39,6 @@ namespace StandIns
 			}
 			RewardedVideoLoaded = false;
 			Engine.NextFrame(() => done(true));
-		}
-
-		public static void Reset()
-		{
-			InterstitialLoaded = false;
-			RewardedVideoLoaded = false;
-			BannerVisible = false;
-			Requests.Clear();
 		}
 	}
 }

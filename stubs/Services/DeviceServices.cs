@@ -62,15 +62,5 @@ namespace StandIns
 		{
 			return GrantedPermissions.Contains(permission);
 		}
-
-		public static void Reset()
-		{
-			Shared.Clear();
-			ScheduledNotifications.Clear();
-			CancelledCount = 0;
-			GrantedPermissions.Clear();
-			OpenDialog = null;
-			dialogPressed = null;
-		}
 	}
 }

@@ -12,10 +12,5 @@ namespace StandIns
 			Attempts++;
 			done(false);
 		}
-
-		public static void Reset()
-		{
-			Attempts = 0;
-		}
 	}
 }

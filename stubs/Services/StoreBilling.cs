@@ -43,12 +43,5 @@ namespace StandIns
 			Console.WriteLine("Store: restore found " + (paidFor.Count == 0 ? "nothing" : string.Join(" ", paidFor)));
 			done(new List<string>(paidFor));
 		}
-
-		public static void Reset()
-		{
-			Prices.Clear();
-			AnswersPaid = false;
-			Purchases.Clear();
-		}
 	}
 }

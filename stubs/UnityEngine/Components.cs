@@ -5,14 +5,8 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		static Camera mainOverride;
-
-		// The host may set it; otherwise the first live Camera.
-		public static Camera main
-		{
-			get => mainOverride is not null && !mainOverride.destroyed ? mainOverride : FindObjectOfType<Camera>();
-			set => mainOverride = value;
-		}
+		// The first live Camera.
+		public static Camera main => FindObjectOfType<Camera>();
 
 		public bool orthographic { get; set; }
 
@@ -35,28 +29,7 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		// Names of the clips played, in order (for tests and the host).
-		public static List<string> Played { get; } = new List<string>();
-
-		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
-		public bool isPlaying { get; private set; }
-
-		public void Play()
-		{
-			if (clip is null || !isActiveAndEnabled) return;
-			isPlaying = true;
-			Played.Add(clip.name);
-		}
-
-		public void Stop() => isPlaying = false;
-
-		public void PlayOneShot(AudioClip clip)
-		{
-			if (clip is not null && isActiveAndEnabled) Played.Add(clip.name);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
+		public void PlayOneShot(AudioClip clip) { }
 	}
 
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -74,10 +47,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
+		public void Play() { }
 	}
 
 	public class Renderer : Component

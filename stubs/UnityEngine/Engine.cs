@@ -108,32 +108,6 @@ namespace UnityEngine
 			return string.Join("\n", lines);
 		}
 
-		public static void Reset()
-		{
-			foreach (var go in objects)
-			{
-				go.destroyed = true;
-				foreach (var c in go.components) c.destroyed = true;
-			}
-			objects.Clear();
-			behaviours.Clear();
-			removals.Clear();
-			coroutines.Clear();
-			invokes.Clear();
-			while (nextFrame.TryDequeue(out _)) { }
-			deferDepth = 0;
-			dirty = false;
-			Exceptions.Clear();
-			Time.Reset();
-			Input.Reset();
-			SceneManager.Reset();
-			PlayerPrefs.Forget();
-			AudioSource.Played.Clear();
-			AudioListener.volume = 1f;
-			Application.Reset();
-			Camera.main = null;
-		}
-
 		// Takes a host-built object out of the scene: it and its children get no messages; clones of it do.
 		public static GameObject MakePrefab(GameObject go)
 		{

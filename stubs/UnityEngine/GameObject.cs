@@ -98,13 +98,6 @@ namespace UnityEngine
 			transform = t;
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (var c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-
 		public T GetComponent<T>()
 		{
 			foreach (var c in components)
@@ -112,17 +105,9 @@ namespace UnityEngine
 			return default;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			var list = new List<T>();
-			foreach (var c in components)
-				if (c is T t && !c.destroyed) list.Add(t);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
-		public T GetComponentInChildren<T>(bool includeInactive)
+		internal T GetComponentInChildren<T>(bool includeInactive)
 		{
 			if (!includeInactive && !ActiveChain) return default;
 			var own = GetComponent<T>();
@@ -152,8 +137,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-
 		// Rotation and scale of parents do not move children here.
 		public Vector3 position
 		{
@@ -172,9 +155,6 @@ namespace UnityEngine
 				return t;
 			}
 		}
-
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 
 		// A direct child by name; "a/b" walks down.
 		public Transform Find(string n)

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -19,7 +18,6 @@ namespace UnityEngine
 		public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
 		internal static void Advance(float dt) { frameCount++; deltaTime = dt; now += dt; }
-		internal static void Reset() { frameCount = 0; deltaTime = 0f; now = 0.0; }
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
@@ -42,18 +40,15 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { lock (gate) pressed.Add(key); }
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static Touch GetTouch(int index) => touches[index];
-		public static void SetTouches(params Touch[] current) => touches = current ?? new Touch[0];
 
 		internal static void BeginFrame() { lock (gate) { down = pressed; pressed = new HashSet<KeyCode>(); } }
 		internal static void EndFrame() => down.Clear();
-		internal static void Reset() { lock (gate) { pressed.Clear(); down.Clear(); } touches = new Touch[0]; multiTouchEnabled = true; }
 	}
 
 	public static class Debug
 	{
 		public static bool isDebugBuild => true;
 		public static void Log(object message) => Console.WriteLine(message);
-		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
 		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
 	}
@@ -81,13 +76,6 @@ namespace UnityEngine
 		{
 			OpenedUrls.Add(url);
 			Console.WriteLine("OpenURL: " + url);
-		}
-
-		internal static void Reset()
-		{
-			OpenedUrls.Clear();
-			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			targetFrameRate = -1;
 		}
 	}
 
@@ -139,7 +127,6 @@ namespace UnityEngine
 		public bool isDone { get; }
 		public string error { get; }
 		public byte[] bytes { get; } = new byte[0];
-		public string text => Encoding.UTF8.GetString(bytes);
 
 		public WWW(string url)
 		{
@@ -214,7 +201,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { lock (gate) Values.Remove(key); }
-		public static void DeleteAll() { lock (gate) Values.Clear(); }
 
 		public static void Save()
 		{
@@ -237,8 +223,6 @@ namespace UnityEngine
 		{
 			if (values != null) Save();
 		}
-
-		internal static void Forget() { lock (gate) { values = null; loadedFrom = null; } }
 	}
 
 	public static class Resources

@@ -1,5 +1,4 @@
 // Plain stand-in for Unity's engine base classes: Object, Component, Behaviour, MonoBehaviour and the coroutine yields.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -33,12 +32,8 @@ namespace UnityEngine
 			if (go is not null) go.transform.root.gameObject.keep = true;
 		}
 
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, false, default, default);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, default, default);
-		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
@@ -58,8 +53,6 @@ namespace UnityEngine
 		public Transform transform => go?.transform;
 		public override string name { get => go is null ? base.name : go.name; set { if (go is null) base.name = value; else go.name = value; } }
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
 	}
@@ -91,7 +84,6 @@ namespace UnityEngine
 		public void CancelInvoke() => Engine.CancelInvoke(this, null);
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public void StopCoroutine(Coroutine routine) { if (routine is not null) routine.done = true; }
 	}
 
 	public class YieldInstruction { }

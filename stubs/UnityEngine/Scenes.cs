@@ -12,7 +12,6 @@ namespace UnityEngine
 
 		public bool allowSceneActivation { get; set; } = true;
 		public bool isDone { get; internal set; }
-		public float progress { get; internal set; }
 	}
 }
 
@@ -21,7 +20,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool IsValid() => name != null;
 	}
 
 	public static class SceneManager
@@ -41,7 +39,7 @@ namespace UnityEngine.SceneManagement
 			Load(name, build);
 		}
 
-		// Reaches progress 0.9 on a later frame, holds there while allowSceneActivation is false, then loads.
+		// Loads on a later frame, held there while allowSceneActivation is false.
 		public static AsyncOperation LoadSceneAsync(string name)
 		{
 			if (!builders.ContainsKey(name)) { Unknown(name); return null; }
@@ -64,19 +62,11 @@ namespace UnityEngine.SceneManagement
 		{
 			foreach (var op in loading.ToArray())
 			{
-				op.progress = 0.9f;
 				if (!op.allowSceneActivation) continue;
 				loading.Remove(op);
 				Load(op.scene, builders[op.scene]);
-				op.progress = 1f;
 				op.isDone = true;
 			}
-		}
-
-		internal static void Reset()
-		{
-			loading.Clear();
-			active = null;
 		}
 	}
 }

@@ -10,14 +10,11 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> calls = new List<Delegate>();
-
-		public void RemoveAllListeners() => calls.Clear();
 	}
 
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
 
 		public void Invoke()
 		{
@@ -68,7 +65,6 @@ namespace UnityEngine.UI
 	{
 		public RectTransform content { get; set; }
 		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
 		public bool inertia { get; set; } = true;
 		public float decelerationRate { get; set; } = 0.135f;
 		public Vector2 velocity { get; set; }

@@ -5,13 +5,5 @@ namespace QUADETRA.QUADETRAPromotion
 	public static class AdsManagerEventHandler
 	{
 		public static event Action RequestPromotionDataEvent;
-
-		public static void RaiseRequestPromotionData()
-		{
-			if (RequestPromotionDataEvent != null)
-			{
-				RequestPromotionDataEvent();
-			}
-		}
 	}
 }
