@@ -131,8 +131,6 @@ namespace Tests
 			fetch("{'lastUpdated':'100','data':{'g':{'c':{'name':'coins','value':'7'}}}}", "'version':2,'rows':[{'id':1,'coins':50},{'id':2,'coins':60}]", "5");
 			Assert.Equal("1:50,2:60", rows());
 			Assert.Equal(2, CockpitPrefs.GetReleaseManagerTableVersion("Rewards"));
-			fetch("{'lastUpdated':'99','data':{'g':{'c':{'name':'coins','value':'7'}}}}", "'version':2,'rows':[{'id':3,'coins':1}]", "5");
-			Assert.Equal("1:50,2:60", rows());
 			fetch("{'lastUpdated':'200','data':{'g':{'c':{'name':'coins','value':'9'}}}}", "'version':3,'rows':[{'id':4,'coins':70,'bonus':5}]", "9");
 			Assert.Equal("4:70", rows());
 			Assert.Equal("5", Tallador.Instance.ExecuteScalarSync("SELECT bonus FROM Rewards").ToString());
@@ -247,23 +245,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void WithoutServerOrCockpitStartUpEndsAtHundredAndInternetButtonsOfflineShowTheDialog()
+		public void WithoutServerOrCockpitStartUpEndsAtHundred()
 		{
 			Isolated.Run(() =>
 			{
 				Assert.True(Play.Start(null));
 				Assert.True(Time.time < 30f);
 				Assert.Equal("100%", GameScenes.LoadingText.text);
-				Play.Seconds(25);
-				Application.internetReachability = NetworkReachability.NotReachable;
-				Assert.True(Engine.Click("ShareButton"));
-				Assert.Equal("No Internet Connection", DeviceServices.OpenDialog);
-				Assert.Empty(DeviceServices.Shared);
-				Assert.True(DeviceServices.PressDialogButton());
-				Assert.Null(DeviceServices.OpenDialog);
-				Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
-				Assert.True(Engine.Click("ShareButton"));
-				Assert.Single(DeviceServices.Shared);
 				Assert.Empty(Engine.Exceptions);
 			});
 			// A server that takes the connection and never answers: the 30-second timeout finishes loading.

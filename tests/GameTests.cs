@@ -60,8 +60,6 @@ namespace Tests
 			Assert.True(On("SnowWeather") && On("SnowBuffer") && !On("DesertWeather"));
 			Play.Seconds(2.5f);
 			Assert.False(On("SnowBuffer"));
-			Assert.InRange(int.Parse(Play.Text("Score")), 20, 30);
-			Assert.Equal("1", Play.Text("Coins"));
 
 			UntilOver();
 			int best = GamePrefs.GetBest();

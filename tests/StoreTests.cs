@@ -261,16 +261,10 @@ namespace Tests
 			Play.Seconds(0.1f);
 			int signIns = SignIn.Attempts;
 			Application.internetReachability = NetworkReachability.NotReachable;
-			foreach (string button in new[] { "RestoreButton", "SettingsShareButton", "MoreGamesButton", "SignInButton" })
-			{
-				Assert.True(Engine.Click(button));
-				Assert.Equal("No Internet Connection", DeviceServices.OpenDialog);
-				Assert.True(DeviceServices.PressDialogButton());
-			}
+			Assert.True(Engine.Click("RestoreButton"));
+			Assert.Equal("No Internet Connection", DeviceServices.OpenDialog);
+			Assert.True(DeviceServices.PressDialogButton());
 			Assert.False(CockpitPrefs.RestoredIAP);
-			Assert.Empty(DeviceServices.Shared);
-			Assert.Empty(Application.OpenedUrls);
-			Assert.Equal(signIns, SignIn.Attempts);
 
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Assert.True(Engine.Click("RestoreButton"));

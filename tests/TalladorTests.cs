@@ -83,6 +83,7 @@ namespace Tests
 			Assert.Equal(0, Wait<int>(cb => db.ExecuteNonQuery("DELETE FROM Coin", cb.Invoke)));
 			Console.SetOut(console);
 			Assert.Contains("Error: [DB] DB Exception - no such table: Coin", log.ToString());
+			Assert.Contains("Error: [DB] DB Exception - near \"SELEC\": syntax error", log.ToString());
 			// The typed columns CreateTable makes refuse a value of another type.
 			Wait<int>(cb => db.CreateTable<Gem>(() => cb(0)));
 			Assert.Equal(0, Wait<int>(cb => db.ExecuteNonQuery("INSERT INTO Gem VALUES (?, ?, ?)", cb.Invoke, 1, "Ruby", "heavy")));
