@@ -1,5 +1,5 @@
+using System;
 using System.Collections.Generic;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 using QUADETRA.QUADETRALogger;
 using QUADETRA.QUADETRATallador;
@@ -17,65 +17,89 @@ namespace QUADETRA.QUADETRACockpit
 		void InitReleaseManagers(JArray releaseManagers, OnReleaseManagerInitialized callback)
 		{
 			// Every table's statements are built first, so a malformed element fails before any write.
-			var tables = releaseManagers.OfType<JObject>()
-				.Where(t => (int)t["version"] > CockpitPrefs.GetReleaseManagerTableVersion((string)t["name"]))
-				.Select(t =>
+			Action updates = null;
+			int counter = 0;
+			foreach(JObject table in releaseManagers.Children<JObject>())
+			{
+				int version = (int)table["version"];
+				string name = (string)table["name"];
+				if(version <= CockpitPrefs.GetReleaseManagerTableVersion(name))
 				{
-					string name = Quote((string)t["name"]);
-					List<JObject> rows = t["rows"].OfType<JObject>().ToList();
-					List<string> columns = rows.SelectMany(r => r.Properties().Select(p => p.Name)).Distinct().ToList();
-					return new
+					continue;
+				}
+
+				List<JObject> rows = new List<JObject>(table["rows"].Children<JObject>());
+				List<string> columns = new List<string>();
+				string definitions = "", names = "", marks = "";
+				foreach(JObject row in rows)
+				{
+					foreach(JProperty property in row.Properties())
 					{
-						Name = (string)t["name"],
-						Version = (int)t["version"],
-						Rows = rows.Count,
-						Create = "CREATE TABLE " + name + "(" + (columns.Count == 0 ? "id INTEGER PRIMARY KEY" :
-							string.Join(",", columns.Select(c => Quote(c) + (c == "id" ? " INTEGER PRIMARY KEY" : "")))) + ")",
-						Drop = "DROP TABLE IF EXISTS " + name,
-						Insert = "INSERT INTO " + name + "(" + string.Join(",", columns.Select(Quote)) + ") VALUES " +
-							string.Join(",", rows.Select(r => "(" + string.Join(",", columns.Select(c => "?")) + ")")),
-						Values = rows.SelectMany(r => columns.Select(c => Value(r[c]))).ToArray()
-					};
-				}).ToList();
-			int counter = tables.Count;
-			if (counter == 0)
+						if(!columns.Contains(property.Name))
+						{
+							string separator = columns.Count == 0 ? "" : ",";
+							columns.Add(property.Name);
+							definitions += separator + Quote(property.Name) + (property.Name == "id" ? " INTEGER PRIMARY KEY" : "");
+							names += separator + Quote(property.Name);
+							marks += separator + "?";
+						}
+					}
+				}
+
+				string create = "CREATE TABLE " + Quote(name) + "(" + (columns.Count == 0 ? "id INTEGER PRIMARY KEY" : definitions) + ")";
+				string insert = "INSERT INTO " + Quote(name) + "(" + names + ") VALUES ";
+				List<object> values = new List<object>();
+				for(int i = 0; i < rows.Count; i++)
+				{
+					insert += (i == 0 ? "(" : ",(") + marks + ")";
+					foreach(string column in columns)
+					{
+						values.Add(Value(rows[i][column]));
+					}
+				}
+
+				OnReleaseManagerInitialized stored = delegate(bool ok)
+				{
+					if(ok)
+					{
+						CockpitPrefs.SetReleaseManagerTableVersion(name, version);
+						Logger.d(Logger.Type.Cockpit, "Release manager " + name + " updated to version " + version);
+					}
+					else
+					{
+						Logger.e(Logger.Type.Cockpit, "Unable to update release manager " + name);
+					}
+					counter = CheckReleaseManagerCounter(counter, callback);
+				};
+				counter++;
+				updates += delegate
+				{
+					Tallador db = Tallador.Instance;
+					// Tallador runs each statement on its own thread, so each one waits for the one before.
+					db.ExecuteNonQuery("DROP TABLE IF EXISTS " + Quote(name), delegate(int dropped)
+					{
+						db.ExecuteNonQuery(create, delegate(int created)
+						{
+							if(rows.Count == 0)
+							{
+								stored(true);
+								return;
+							}
+							db.ExecuteNonQuery(insert, delegate(int inserted)
+							{
+								stored(inserted == rows.Count);
+							}, values.ToArray());
+						});
+					});
+				};
+			}
+
+			if(counter == 0)
 			{
 				callback(true);
 				return;
 			}
-			Tallador db = Tallador.Instance;
-			foreach (var table in tables)
-			{
-				OnReleaseManagerInitialized stored = delegate(bool ok)
-				{
-					if (ok)
-					{
-						CockpitPrefs.SetReleaseManagerTableVersion(table.Name, table.Version);
-						Logger.d(Logger.Type.Cockpit, "Release manager " + table.Name + " updated to version " + table.Version);
-					}
-					else
-					{
-						Logger.e(Logger.Type.Cockpit, "Unable to update release manager " + table.Name);
-					}
-					counter = CheckReleaseManagerCounter(counter, callback);
-				};
-				// Tallador runs each statement on its own thread, so each one waits for the one before.
-				db.ExecuteNonQuery(table.Drop, delegate(int dropped)
-				{
-					db.ExecuteNonQuery(table.Create, delegate(int created)
-					{
-						if (table.Rows == 0)
-						{
-							stored(true);
-							return;
-						}
-						db.ExecuteNonQuery(table.Insert, delegate(int inserted)
-						{
-							stored(inserted == table.Rows);
-						}, table.Values);
-					});
-				});
-			}
+			updates();
 		}
 
 		private static string Quote(string identifier)
@@ -85,7 +109,11 @@ namespace QUADETRA.QUADETRACockpit
 
 		private static object Value(JToken token)
 		{
-			return token is JValue ? ((JValue)token).Value : token?.ToString(Newtonsoft.Json.Formatting.None);
+			if(token is JValue)
+			{
+				return ((JValue)token).Value;
+			}
+			return token == null ? null : token.ToString(Newtonsoft.Json.Formatting.None);
 		}
 	}
 }
