@@ -396,7 +396,7 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
+		internal static Object Clone(Object original, Vector3 position, Quaternion rotation)
 		{
 			if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.go;
@@ -420,12 +420,8 @@ namespace UnityEngine
 					if (c is Behaviour b) ((Behaviour)d).on = b.on;
 				}
 				root.name = src.name + " (Clone)";
-				if (parent is not null) root.transform.SetParent(parent, false);
-				if (place)
-				{
-					root.transform.position = position;
-					root.transform.localRotation = rotation;
-				}
+				root.transform.position = position;
+				root.transform.localRotation = rotation;
 			}
 			finally { deferDepth--; }
 			if (deferDepth == 0) Refresh(root);

@@ -32,7 +32,7 @@ namespace UnityEngine
 			if (go is not null) go.transform.root.gameObject.keep = true;
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, true, position, rotation);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
 		public static T FindObjectOfType<T>() where T : Object
