@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using QUADETRA.QUADETRATallador;
 using SQLite;
@@ -19,6 +20,13 @@ namespace Tests
 		[PrimaryKey] public int Id { get; set; }
 		public string Name { get; set; }
 		public int Carats { get; set; }
+	}
+
+	public class Pearl
+	{
+		[PrimaryKey] public int Id { get; set; }
+		public float Weight { get; set; }
+		public bool Round { get; set; }
 	}
 
 	public class TalladorTests
@@ -165,7 +173,16 @@ namespace Tests
 			CSVParser.ParseCSV<Gem>("Id,Name,Carats\n1,Ice,2\n2,Ruby,heavy\n3,Opal,1\n", rows => got = rows);
 			Assert.True(Play.Until(() => got != null));
 			Assert.Equal(new[] { 2 }, got.ConvertAll(g => g.Carats));
-			Assert.Throws<ArgumentOutOfRangeException>(() => CSVParser.ParseCSVWithoutThread<Gem>("Id,Name,Carats\n1,Ice\n", rows => got = rows));
+			CSVParser.ParseCSVWithoutThread<Gem>("Id,Name,Carats\n1,Ice,2\n2,Ice\n", rows => got = rows);
+			Assert.Equal(new[] { 2 }, got.ConvertAll(g => g.Carats));
+			// Numbers are read with a point whatever the phone's language.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			List<Pearl> pearls = null;
+			CSVParser.ParseCSVWithoutThread<Pearl>("Id,Weight,Round\n1,1.5,True\n", rows => pearls = rows);
+			CultureInfo.CurrentCulture = culture;
+			Assert.Equal(1.5f, pearls[0].Weight);
+			Assert.True(pearls[0].Round);
 		});
 	}
 }

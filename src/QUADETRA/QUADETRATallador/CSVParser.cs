@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using System.Linq;
@@ -61,8 +62,8 @@ namespace QUADETRA.QUADETRATallador
                     }
 
                     // For reference types default(T) is null, so a new T is made; for value types
-                    // the default is used and the property setter works on a boxed copy.
-                    var dbObject = default(T) != null ? default(T) : new T();
+                    // the default is boxed once, so every property setter works on the same copy.
+                    object dbObject = default(T) != null ? default(T) : new T();
                     for (int i = 0; i < props.Length; i++)
                     {
                         try
@@ -79,7 +80,7 @@ namespace QUADETRA.QUADETRATallador
                             return;
                         }
                     }
-                    dbObjectList.Add(dbObject);
+                    dbObjectList.Add((T)dbObject);
                 }
 
                 if (Loom.CheckIfMainThread())
@@ -122,12 +123,18 @@ namespace QUADETRA.QUADETRATallador
             {
                 List<string> splittedCsvLine = SplitCsvLine(line);
 
-                var dbObject = default(T) != null ? default(T) : new T();
+                if (splittedCsvLine.Count != props.Length)
+                {
+                    Logger.e(Logger.Type.DB, string.Format("Number of columns in CSV ({0}) differ from {1} table ({2})", splittedCsvLine.Count, typeof(T).ToString(), props.Length));
+                    break;
+                }
+
+                object dbObject = default(T) != null ? default(T) : new T();
                 for (int i = 0; i < props.Length; i++)
                 {
                     SetObjectPropertyValue(props[i], dbObject, splittedCsvLine[i]);
                 }
-                dbObjectList.Add(dbObject);
+                dbObjectList.Add((T)dbObject);
             }
 
             callback(dbObjectList);
@@ -152,8 +159,6 @@ namespace QUADETRA.QUADETRATallador
             switch (typecode)
             {
                 case TypeCode.Int16:
-                    // Parse uses the current culture, so decimal separators in the CSV must match
-                    // it.
                     property.SetValue(obj, Int16.Parse(value.ToString()), null);
                     break;
 
@@ -166,11 +171,11 @@ namespace QUADETRA.QUADETRATallador
                     break;
 
                 case TypeCode.Single:
-                    property.SetValue(obj, float.Parse(value.ToString()), null);
+                    property.SetValue(obj, float.Parse(value.ToString(), CultureInfo.InvariantCulture), null);
                     break;
 
                 case TypeCode.Double:
-                    property.SetValue(obj, Double.Parse(value.ToString()), null);
+                    property.SetValue(obj, Double.Parse(value.ToString(), CultureInfo.InvariantCulture), null);
                     break;
 
                 case TypeCode.String:
@@ -181,8 +186,18 @@ namespace QUADETRA.QUADETRATallador
                     property.SetValue(obj, char.Parse(value.ToString()), null);
                     break;
 
-                // Types not listed, such as bool or DateTime, are set to null, which throws for
-                // non-nullable value properties.
+                case TypeCode.Boolean:
+                case TypeCode.Byte:
+                case TypeCode.SByte:
+                case TypeCode.UInt16:
+                case TypeCode.UInt32:
+                case TypeCode.UInt64:
+                case TypeCode.Decimal:
+                case TypeCode.DateTime:
+                    property.SetValue(obj, Convert.ChangeType(value, typecode, CultureInfo.InvariantCulture), null);
+                    break;
+
+                // Types not listed, such as nullable or class properties, are set to null.
                 default:
                     property.SetValue(obj, null, null);
                     break;
