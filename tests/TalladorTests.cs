@@ -115,7 +115,8 @@ namespace Tests
 			s.dbName = "game.db";
 			s.dbVersion = 3;
 			s.dbObjects = new[] { "Coin", "Gem" };
-			s.dbObjectsToKeepOnUpgrade = new[] { "Tests.Coin, Tests" };
+			// Gem's old rows clash with the bundled ones, so only its copy fails.
+			s.dbObjectsToKeepOnUpgrade = new[] { "Tests.Gem, Tests", "Tests.Coin, Tests" };
 			MakeDb(Application.persistentDataPath + "/game.db", "Snow", "Old");
 			MakeDb(Application.dataPath + "/assets/game.db", null, "New");
 			TalladorPrefs.DatabaseVersion = storedVersion;

@@ -129,7 +129,7 @@ namespace QUADETRA.QUADETRATallador
 			string internalDbPath = Path.Combine(internalStoragePath, destDbName);
 
 			//copy streaming asset to internal storage
-			WWW loadDb = new WWW("jar:file://" + Application.dataPath + "!/assets/" + sourceDbName);
+			using WWW loadDb = new WWW("jar:file://" + Application.dataPath + "!/assets/" + sourceDbName);
 			float start = Time.realtimeSinceStartup * 1000;
 			float timeout = 3000; //3 secs
 			// Busy-waits on the calling thread for at most 3000 ms; on timeout nothing is written
@@ -166,8 +166,8 @@ namespace QUADETRA.QUADETRATallador
 					List<object> castedObjects = (List<object>)refToObjectList.Invoke(this, new object[]{tables});
 
 					// Points db at the temp file before InsertAll. InsertAll's Connect sees a
-					// non-null db and reuses it, and its Disconnect resets db to null, so the next
-					// table again reads the old database.
+					// non-null db and reuses it, and its Disconnect resets db to null, also when the
+					// insert fails, so the next table again reads the old database.
 					ConnectToUpgradedTempDatabase();
 					System.Reflection.MethodInfo refInsertAll = refDbClass.GetMethod("InsertAll");
 					refInsertAll.Invoke(this, new object[]{castedObjects});
@@ -193,6 +193,7 @@ namespace QUADETRA.QUADETRATallador
 		private void ConnectToUpgradedTempDatabase()
 		{
 			string internalDbPath = Path.Combine(internalStoragePath, UPGRADED_DB_NAME);
+			Disconnect();
 			db = new SQLiteConnection(internalDbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
 			db.BusyTimeout = TimeSpan.FromMilliseconds(1000);
 		}
@@ -316,6 +317,7 @@ namespace QUADETRA.QUADETRATallador
 				}
 				catch(SQLiteException ex)
 				{
+					Disconnect();
 					Loom.DispatchToMainThread(delegate
 						{
 							Logger.e(Logger.Type.DB, "DB Exception - " + ex.Message);

@@ -22,7 +22,7 @@ namespace QUADETRA.QUADETRATallador
 			fieldName = refObjectPropertyInfo.Name;
 			fieldDataType = getSqLiteDataType(refObjectPropertyInfo.PropertyType);
 			// Inherited PrimaryKey attributes count as well.
-			fieldAttribute = refObjectPropertyInfo.IsDefined(typeof(PrimaryKeyAttribute), true) ? ATTRIBUTE_PRIMARY_KEY : string.Empty;
+			fieldAttribute = Attribute.IsDefined(refObjectPropertyInfo, typeof(PrimaryKeyAttribute), true) ? ATTRIBUTE_PRIMARY_KEY : string.Empty;
 		}
 
 		public string fieldName { get; set; }
