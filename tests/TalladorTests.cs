@@ -152,14 +152,22 @@ namespace Tests
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(dir + "Tests.Gem, Tests.cs", "");
 			File.WriteAllText(dir + "Tests.Gem, Tests.csv", "Id,Name,Carats\n1,\"Ice, blue\",2\n2,Ruby,5\n");
+			File.WriteAllText(dir + "Tests.Pearl, Tests.cs", "");
+			File.WriteAllText(dir + "Tests.Pearl, Tests.csv", "Id,Weight,Round\n1,1.5,True\n");
 			TalladorSettings s = TalladorSettings.Instance;
 			s.dbObjectsFolderPathArray = new[] { "/DBObjects" };
 			s.CreateDatabase();
 			Tallador db = Tallador.Instance;
 			Assert.Equal(new[] { "Id", "Name", "Carats" }, Wait<List<string>>(cb => db.TableColumns("Gem", cb.Invoke)));
 			db.InsertSync(new Gem { Id = 9, Name = "Glass" });
+			// Numbers are read with a point whatever the phone's language.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			s.RestoreDefaults();
+			CultureInfo.CurrentCulture = culture;
 			Assert.Equal(new[] { "Ice, blue", "Ruby" }, db.SelectTableSync<Gem>().ConvertAll(g => g.Name));
+			Assert.Equal(1.5f, db.SelectTableSync<Pearl>()[0].Weight);
+			Assert.True(db.SelectTableSync<Pearl>()[0].Round);
 		});
 
 		[Fact]
@@ -176,14 +184,6 @@ namespace Tests
 			Assert.Equal(new[] { 2 }, got.ConvertAll(g => g.Carats));
 			CSVParser.ParseCSVWithoutThread<Gem>("Id,Name,Carats\n1,Ice,2\n2,Ice\n", rows => got = rows);
 			Assert.Equal(new[] { 2 }, got.ConvertAll(g => g.Carats));
-			// Numbers are read with a point whatever the phone's language.
-			CultureInfo culture = CultureInfo.CurrentCulture;
-			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-			List<Pearl> pearls = null;
-			CSVParser.ParseCSVWithoutThread<Pearl>("Id,Weight,Round\n1,1.5,True\n", rows => pearls = rows);
-			CultureInfo.CurrentCulture = culture;
-			Assert.Equal(1.5f, pearls[0].Weight);
-			Assert.True(pearls[0].Round);
 		});
 	}
 }

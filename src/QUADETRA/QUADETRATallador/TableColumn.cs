@@ -36,13 +36,26 @@ namespace QUADETRA.QUADETRATallador
 		public string fieldAttribute { get; set; }
 
 		/// <summary>
-		/// Types not listed, such as bool, byte, decimal, DateTime or enums, map to "null". The
-		/// CHECK built from this then accepts only NULL values in that column.
+		/// Types are stored as the connection writes them: bool and whole numbers as integers,
+		/// decimal as real, DateTime as text. Types not listed, such as nullable or class
+		/// properties, map to "null"; the CHECK built from this then accepts only NULL values in
+		/// that column.
 		/// </summary>
 		private string getSqLiteDataType(Type reflectionFieldType)
 		{
 			switch(Type.GetTypeCode(reflectionFieldType))
 			{
+				case TypeCode.Boolean:
+				case TypeCode.Byte:
+				case TypeCode.SByte:
+				case TypeCode.UInt16:
+				case TypeCode.UInt32:
+				case TypeCode.UInt64:
+					return SQLITE_DATA_TYPE_INTEGER;
+				case TypeCode.Decimal:
+					return SQLITE_DATA_TYPE_REAL;
+				case TypeCode.DateTime:
+					return SQLITE_DATA_TYPE_TEXT;
 				case TypeCode.Int16:
 					return SQLITE_DATA_TYPE_INTEGER;
 				case TypeCode.Int32:
