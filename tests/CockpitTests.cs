@@ -148,9 +148,17 @@ namespace Tests
 		{
 			var data = JObject.Parse("{'parameters':{'inGameParameters':{'lastUpdated':'100','data':{'g':{'c':{'name':'coins','value':'5'}}}},'releaseManagers':{'elements':[{'name':'Rewards','version':1,'rows':[{'id':1,'coins':50}]}]}}}");
 			var server = new CockpitServer.Server(CockpitServer.Server.FreePort(), data);
+			bool? back = null;
+			Cockpit.BecameActiveAfterBackgroundEvent += b => back = b;
 			// Holding the server's lock holds its answers while frames of a second run loading to the controller's timeout.
 			lock (server)
+			{
 				Assert.True(Play.Start(server, () => Engine.RunFrame(1f)));
+				// Coming back before the start has its user refetches nothing yet.
+				Engine.SetFocus(false);
+				Engine.SetFocus(true);
+				Assert.True(Play.Until(() => back == false, 5f));
+			}
 			Assert.Equal(1, SignIn.Attempts);
 			GameServicesPrefs.DidFirstLogin = false; // the late Finished signs in again
 			Assert.True(Play.Until(() => SignIn.Attempts == 2));

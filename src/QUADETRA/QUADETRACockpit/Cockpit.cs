@@ -163,10 +163,10 @@ namespace QUADETRA.QUADETRACockpit
 			{
 				ResumedFromActions();
 			}
-			else if(!CockpitHttp.IsConnectedToProd)
+			else if(!CockpitHttp.IsConnectedToProd && user != null)
 			{
-				// Uses user and game, which are set only on the non-production path, after user
-				// init.
+				// Uses user and game, which are set only on the non-production path; a timeout
+				// finish can come before user init, and then there is nothing to refetch yet.
 				GameParameters.Instance(user.Id, game.Id).ReInit();
 			}
 
