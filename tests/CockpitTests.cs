@@ -117,6 +117,7 @@ namespace Tests
 			var server = new CockpitServer.Server(CockpitServer.Server.FreePort(), data);
 			Assert.True(Play.Start(server));
 			Assert.Equal("5", InGameParameters.GetParam("coins"));
+			Assert.Equal("Get 5 coins", CockpitPrefs.ReplaceMessageVars("Get [coins] coins"));
 			Assert.False(Tallador.Instance.TableExist("Rewards"));
 			var parameters = GameParameters.Instance(CockpitPrefs.UserId, CockpitPrefs.GameId);
 			Action<string, string, string> fetch = (inGame, rewards, coins) =>

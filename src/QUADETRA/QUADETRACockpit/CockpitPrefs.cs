@@ -299,12 +299,12 @@ namespace QUADETRA.QUADETRACockpit
 		}
 		
 		/// <summary>
-		/// Reads the raw pref key with no "igp_" prefix. An unknown name resolves to an empty
+		/// Reads the in-game parameter of that name. An unknown name resolves to an empty
 		/// string, so "[x]" simply disappears from the text.
 		/// </summary>
 		private static string MessageVariableValue(string messageVariableName)
 		{
-			return ExtendedPlayerPrefs.GetString (messageVariableName, string.Empty);
+			return ExtendedPlayerPrefs.GetString (KEY_IN_GAME_PARAM+messageVariableName, string.Empty);
 		}
 
 		/// <summary>
