@@ -155,10 +155,6 @@ namespace QUADETRA.QUADETRACockpit
 					return;
 				}
 
-				// The timestamp is saved before the values, so if parsing fails partway the stored
-				// parameters may be incomplete yet still count as current.
-				InGameParameters.LastUpdated = lastUpdated;
-
 				JObject data = (JObject)inGameParameters["data"];
 				// Expects data as groups of objects, each holding objects with name and value
 				// strings.
@@ -174,6 +170,10 @@ namespace QUADETRA.QUADETRACockpit
 						                          (string)paramObj["value"]);
 					}
 				}
+
+				// The timestamp is saved after the values, so parameters that fail partway are
+				// applied again on the next fetch.
+				InGameParameters.LastUpdated = lastUpdated;
 
 				global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "InGameParameters successfuly initialized");
 			}
