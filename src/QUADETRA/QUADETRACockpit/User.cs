@@ -114,13 +114,13 @@ namespace QUADETRA.QUADETRACockpit
 							var jsonResponse = CockpitHttp.ParseJson(response.DataAsText);
 							global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
 
-							// A failed reply that is not the existing-user message falls through
-							// and is still read as success if it carries an id.
+							// A failed reply that is not the existing-user message reports failure
+							// with id zero.
 							if(CockpitHttp.RequestFailed(jsonResponse))
 							{
 								string message = jsonResponse["message"].ToString();
 								// Matched by exact text, so any change to the server message turns
-								// this case into ordinary success handling.
+								// this case into a failed registration.
 								if(message == "User already exists")
 								{
 									global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "User already exist");
@@ -139,6 +139,16 @@ namespace QUADETRA.QUADETRACockpit
 
 									return;
 								}
+
+								if(callback != null)
+								{
+									Loom.DispatchToMainThread(delegate()
+									{
+										callback(0, REGISTER_FAILED_ERROR);
+									});
+								}
+
+								return;
 							}
 
 							Id = int.Parse(jsonResponse["data"]["id"].ToString());
