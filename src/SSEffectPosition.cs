@@ -54,8 +54,8 @@ public class SSEffectPosition : MonoBehaviour
         // SSEffect_MoveAmount, so the offset becomes 0 when centered.
         float a = Mathf.Clamp((SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor) / Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance), SSEffect_OriginalPosition.x, SSEffect_MoveAmount);
         a = SSEffect_MoveAmount - a;
-        // The sign follows which side of world origin the current skin is on.
-        if (SingletonGO<SSManager>.Instance.SS_SkinsIndex[SingletonGO<SSManager>.Instance.SS_CurrentSkinIndex].position.x < 0f)
+        // The sign follows which side of the slider's center the current skin is on.
+        if (SingletonGO<SSManager>.Instance.SS_SkinsIndex[SingletonGO<SSManager>.Instance.SS_CurrentSkinIndex].position.x < SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.transform.position.x)
         {
             transform.localPosition = new Vector3(-a, transform.localPosition.y, transform.localPosition.z);
         }

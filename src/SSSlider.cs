@@ -8,12 +8,6 @@ using QUADETRA.QUADETRAUtils;
 /// </summary>
 public class SSSlider : MonoBehaviour
 {
-    /// <summary>
-    /// Screen coordinate treated as the carousel center; every distance in SSSlider_Distance is
-    /// measured from it along the plane's axis.
-    /// </summary>
-    private const float SS_SLIDER_CENTER = 500f;
-
     private float SSSlider_ClickabilityZonePercentage;
     private int SSSlider_LockedSkinIndex;
     private bool SSSlider_CantMove;
@@ -311,9 +305,9 @@ public class SSSlider : MonoBehaviour
 
             if (SSSlider_PlaneType == SSSlider_PlaneTypes.Horizontal)
             {
-                // Taps count as clicks only inside a central band; for example, with a 0.25
-                // percentage and a 10 unit width, |x| must be under 2.5.
-                if (Mathf.Abs(pos.x) < SingletonGO<SSManager>.Instance.SS_screenWidth * SSSlider_ClickabilityZonePercentage)
+                // Taps count as clicks only inside a band around the slider's center; for example,
+                // with a 0.25 percentage and a 10 unit width, |x| from it must be under 2.5.
+                if (Mathf.Abs(pos.x - transform.position.x) < SingletonGO<SSManager>.Instance.SS_screenWidth * SSSlider_ClickabilityZonePercentage)
                 {
                     SSSlider_isClick = true;
                 }
@@ -321,7 +315,7 @@ public class SSSlider : MonoBehaviour
 
             if (SSSlider_PlaneType == SSSlider_PlaneTypes.Vertical)
             {
-                if (Mathf.Abs(pos.y) < SingletonGO<SSManager>.Instance.SS_screenHeight * SSSlider_ClickabilityZonePercentage)
+                if (Mathf.Abs(pos.y - transform.position.y) < SingletonGO<SSManager>.Instance.SS_screenHeight * SSSlider_ClickabilityZonePercentage)
                 {
                     SSSlider_isClick = true;
                 }
@@ -420,12 +414,12 @@ public class SSSlider : MonoBehaviour
         {
             if (SSSlider_PlaneType == SSSlider_PlaneTypes.Horizontal)
             {
-                SSSlider_Distance[i] = Mathf.Abs(SS_SLIDER_CENTER - SingletonGO<SSManager>.Instance.SS_SkinsIndex[i].position.x);
+                SSSlider_Distance[i] = Mathf.Abs(transform.position.x - SingletonGO<SSManager>.Instance.SS_SkinsIndex[i].position.x);
             }
 
             if (SSSlider_PlaneType == SSSlider_PlaneTypes.Vertical)
             {
-                SSSlider_Distance[i] = Mathf.Abs(SS_SLIDER_CENTER - SingletonGO<SSManager>.Instance.SS_SkinsIndex[i].position.y);
+                SSSlider_Distance[i] = Mathf.Abs(transform.position.y - SingletonGO<SSManager>.Instance.SS_SkinsIndex[i].position.y);
             }
         }
 
@@ -475,10 +469,10 @@ public class SSSlider : MonoBehaviour
 
         if (SSSlider_PlaneType == SSSlider_PlaneTypes.Horizontal)
         {
-            // Arrival means the target is within 1 unit of world origin and moving under 10 units
-            // per second; vertical mode checks y position but x velocity, because the content
+            // Arrival means the target is within 1 unit of the slider's center and moving under 10
+            // units per second; vertical mode checks y position but x velocity, because the content
             // still scrolls along x.
-            if (Mathf.Abs(targetRectTransform.position.x) < 1f)
+            if (Mathf.Abs(targetRectTransform.position.x - transform.position.x) < 1f)
             {
                 if (Mathf.Abs(SSSlider_ScrollRect.velocity.x) < 10f)
                 {
@@ -489,7 +483,7 @@ public class SSSlider : MonoBehaviour
 
         if (SSSlider_PlaneType == SSSlider_PlaneTypes.Vertical)
         {
-			if (Mathf.Abs(targetRectTransform.position.y) < 1f)
+			if (Mathf.Abs(targetRectTransform.position.y - transform.position.y) < 1f)
 			{
 				if (Mathf.Abs(SSSlider_ScrollRect.velocity.x) < 10f)
 				{

@@ -69,6 +69,9 @@ namespace Tests
 		{
 			Assert.True(Play.Start(null));
 			ToGameOver();
+			// The slider centres the skins on its own place in the canvas; a closed store opens on the active skin.
+			Store.SS_SliderInfo.SS_SliderHolder.transform.localPosition = new Vector3(360f, 0f, 0f);
+			Store.SS_ForceLastSkin = true;
 			OpenStore();
 			Assert.False(On("GameUI") || On("Transition") || On("SnowWeather"));
 			Assert.Equal("1/33", Play.Text("OwnedSkins"));
@@ -100,6 +103,7 @@ namespace Tests
 			Assert.False(On("SkinStore") || On("StoreHolder"));
 			Assert.True(On("GameUI") && On("PlayButton"));
 			OpenStore();
+			Assert.Equal("Sled Kid", Play.Text("StoreSkinTitle"));
 			Input.PressKey(KeyCode.Escape);
 			Play.Seconds(0.1f);
 			Assert.False(On("SkinStore"));
