@@ -347,9 +347,8 @@ public class SSSlider : MonoBehaviour
             return;
         }
 
-        // Reads index + 1 before the right cap below, so on the last skin this indexes past the
-        // end of skinsOrder.
-        if (SingletonGO<SSManager>.Instance.skinsOrder[SSSlider_MinSkinIndex + 1].skinInfo.skinType == SSSkin.SSSkinType.ComingSoon)
+        // On the last skin there is no next skin to check; the right cap below keeps it.
+        if (SSSlider_MinSkinIndex + 1 < SingletonGO<SSManager>.Instance.skinsOrder.Count && SingletonGO<SSManager>.Instance.skinsOrder[SSSlider_MinSkinIndex + 1].skinInfo.skinType == SSSkin.SSSkinType.ComingSoon)
         {
             return;
         }

@@ -97,6 +97,10 @@ namespace Tests
 			Store.SetSkinInformation(34);
 			Assert.True(On("StoreBuyButton"));
 			Assert.False(Engine.Click("StoreBuyButton"));
+			Store.SS_SliderInfo.SS_SliderHolder.ForceMoveToSkin(35);
+			Play.Seconds(0.1f);
+			Arrow("StoreRightArrow");
+			Assert.Equal("Gold Miner", Play.Text("StoreSkinTitle"));
 
 			Assert.True(Engine.Click("StoreCloseButton"));
 			Play.Seconds(0.1f);
