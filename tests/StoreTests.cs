@@ -73,6 +73,12 @@ namespace Tests
 			Store.SS_SliderInfo.SS_SliderHolder.transform.localPosition = new Vector3(360f, 0f, 0f);
 			Store.SS_ForceLastSkin = true;
 			OpenStore();
+			// An object the slider moves stays at its own x while the skin is centred.
+			GameObject priceTag = new GameObject("PriceTag");
+			priceTag.transform.localPosition = new Vector3(50f, 0f, 0f);
+			priceTag.AddComponent<SSEffectPosition>().SSEffect_MoveAmount = 100f;
+			Play.Seconds(0.1f);
+			Assert.Equal(50f, priceTag.transform.localPosition.x);
 			Assert.False(On("GameUI") || On("Transition") || On("SnowWeather"));
 			Assert.Equal("1/33", Play.Text("OwnedSkins"));
 			Assert.Equal("Sled Kid", Play.Text("StoreSkinTitle"));
