@@ -51,6 +51,8 @@ public class Gameover : MonoBehaviour {
         // Skips the work when already hidden.
         if( !isActive ) return;
 
+        // A slide-in still running would move the buttons back on-screen and re-enable them.
+        if( gameoverSeq != null ) gameoverSeq.Kill();
         ResetPositions();
         DisableGameobjects();
         isActive = false;
