@@ -32,9 +32,10 @@ public class GiftUI : MonoBehaviour {
 
 
     void Awake() {
-        // As with the prize machine, a duplicate destroys itself but still overwrites Instance.
+        // As with the prize machine, a duplicate destroys itself and leaves Instance as it is.
         if( Instance != null && Instance != this ) {
             Destroy( this.gameObject );
+            return;
         }
         Instance = this;
 

@@ -61,10 +61,10 @@ public class PrizeMachineManager : MonoBehaviour {
     private bool isCurrPrizeNew;
 
     void Awake() {
-        // A second instance destroys its own GameObject, but Instance is still reassigned to it
-        // below because there is no return.
+        // A second instance destroys its own GameObject and leaves Instance as it is.
         if( Instance != null && Instance != this ) {
             Destroy( this.gameObject );
+            return;
         }
         Instance = this;
 
