@@ -166,8 +166,7 @@ public class Strip : BaseInternetButtonScript
     }
 
     /// <summary>
-    /// Stops running open and icon sequences so they cannot move objects after a reset; the IAP
-    /// icon sequence is not killed here.
+    /// Stops running open, icon and IAP button sequences so they cannot move objects after a reset.
     /// </summary>
     private void KillTweens()
     {
@@ -184,6 +183,11 @@ public class Strip : BaseInternetButtonScript
         if ((iconSeq != null) && iconSeq.IsPlaying())
         {
             iconSeq.Kill();
+        }
+
+        if ((iapIconSeq != null) && iapIconSeq.IsPlaying())
+        {
+            iapIconSeq.Kill();
         }
     }
 
