@@ -31,6 +31,12 @@ public class Loading : MonoBehaviour
         Cockpit cockpit = Cockpit.Instance;
     }
 
+    private void OnDestroy()
+    {
+        Cockpit.OnInitialized -= new Action(this.Cockpit_OnInitialized);
+        Cockpit.OnProgress -= new Action<int, string>(this.OnProgress);
+    }
+
 
 
     private void Start()
