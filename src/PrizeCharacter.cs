@@ -11,8 +11,10 @@ public class PrizeCharacter : MonoBehaviour {
     public GameManager.GameTheme theme;
     public IAPProductEnum identifier;
     public int storeIndex;
+    private Vector3 originalScale;
 
     private void Awake() {
+        originalScale = transform.localScale;
         gameObject.SetActive( false );
     }
 
@@ -37,7 +39,6 @@ public class PrizeCharacter : MonoBehaviour {
     }
 
     private void UnlockAnimation() {
-        Vector3 originalScale = transform.localScale;
         transform.DOScale( originalScale * 1.5f, 0.7f )
             .SetEase( Ease.OutQuad );
 
