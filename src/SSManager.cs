@@ -299,7 +299,7 @@ public class SSManager : SingletonGO<SSManager>{
 			onDeactivateStore();
 		StoreInteractibility(false);
 		if(SS_ForceLastSkin)
-			SS_SliderInfo.SS_SliderHolder.ForceMoveToSkin(GetActiveSkinIndex());
+			SS_SliderInfo.SS_SliderHolder.ForceMoveToSkin(skinsOrder.FindIndex(x => x.skinInfo.skinIndex == GetActiveSkinIndex()));
 		SS_Holder.SetActive(false);
 	}
 	
@@ -651,7 +651,7 @@ public class SSManager : SingletonGO<SSManager>{
 
                 if (skinsOrder[index].skinInfo.skinType == SSSkin.SSSkinType.DefaultSkin)
                 {
-                    SetActiveSkinIndex(index);
+                    SetActiveSkinIndexOrder(index);
                 }
 			}
 		}
@@ -791,10 +791,10 @@ public class SSManager : SingletonGO<SSManager>{
 	/// <returns>The active skin name.</returns>
 	public string GetActiveSkinName()
 	{
-		int index = ExtendedPlayerPrefs.GetInt("ActiveSkinIndex",0);
+		int index = skinsOrder.FindIndex(x => x.skinInfo.skinIndex == ExtendedPlayerPrefs.GetInt("ActiveSkinIndex",0));
 		string skinName = string.Empty;
 		
-		if(skinsOrder.Count > index)
+		if(index != -1)
 			skinName = skinsOrder[index].name;
 		else
 			Debug.LogError("Index Out of Bounds");
