@@ -620,7 +620,8 @@ public class SSManager : SingletonGO<SSManager>{
 			{
 				ExtendedPlayerPrefs.SetInt(name, 1);
 				ExtendedPlayerPrefs.SetBool(name + "_InitDone", true);
-				SetActiveSkinIndex(index);
+				if(skinsOrder[index].skinInfo.skinType == SSSkin.SSSkinType.DefaultSkin)
+					SetActiveSkinIndexOrder(index);
 			}
 		}
 	}
