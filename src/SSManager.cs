@@ -424,7 +424,7 @@ public class SSManager : SingletonGO<SSManager>{
 	
 	public void CheckCurrencyImage(bool set)
 	{
-		if(skinsOrder[SS_CurrentSkinIndex].skinInfo.currency.currencyImage != null)
+		if(skinsOrder[SS_CurrentSkinIndex].skinInfo.currency.currencyImage != null && SS_CurrencyInfo.SS_CurrencyImageObject != null)
 		{
 			SS_CurrencyInfo.SS_CurrencyImageObject.sprite = skinsOrder[SS_CurrentSkinIndex].skinInfo.currency.currencyImage;
 			SS_CurrencyInfo.SS_CurrencyImageObject.SetNativeSize();
@@ -434,7 +434,7 @@ public class SSManager : SingletonGO<SSManager>{
 	}
 	public void CheckDescriptionImage(bool set)
 	{
-		if(skinsOrder[SS_CurrentSkinIndex].skinInfo.description.descriptionImage != null)
+		if(skinsOrder[SS_CurrentSkinIndex].skinInfo.description.descriptionImage != null && SS_DescriptionInfo.SS_DescriptionImageObject != null)
 		{
 			SS_DescriptionInfo.SS_DescriptionImageObject.sprite = skinsOrder[SS_CurrentSkinIndex].skinInfo.description.descriptionImage;
 			SS_DescriptionInfo.SS_DescriptionImageObject.SetNativeSize();
