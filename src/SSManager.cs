@@ -792,7 +792,7 @@ public class SSManager : SingletonGO<SSManager>{
 	/// <returns>The active skin name.</returns>
 	public string GetActiveSkinName()
 	{
-		int index = skinsOrder.FindIndex(x => x.skinInfo.skinIndex == ExtendedPlayerPrefs.GetInt("ActiveSkinIndex",0));
+		int index = skinsOrder.FindIndex(x => x.skinInfo.skinIndex == GetActiveSkinIndex());
 		string skinName = string.Empty;
 		
 		if(index != -1)
