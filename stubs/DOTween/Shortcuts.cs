@@ -14,12 +14,12 @@ namespace DG.Tweening
 
 		public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration)
 		{
-			return new Tw(duration, t, () => { var a = t.localPosition; return e => t.localPosition = Lerp(a, endValue, e); });
+			return new ValueTweener(duration, t, () => { var a = t.localPosition; return e => t.localPosition = Lerp(a, endValue, e); });
 		}
 
 		public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping)
 		{
-			return Tw.Float(t, duration, () => t.localPosition.x, endValue, x =>
+			return ValueTweener.Float(t, duration, () => t.localPosition.x, endValue, x =>
 			{
 				var p = t.localPosition;
 				t.localPosition = new Vector3(snapping ? (float)Math.Round(x) : x, p.y, p.z);
@@ -28,12 +28,12 @@ namespace DG.Tweening
 
 		public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration)
 		{
-			return Tw.Float(t, duration, () => t.localPosition.y, endValue, y => { var p = t.localPosition; t.localPosition = new Vector3(p.x, y, p.z); });
+			return ValueTweener.Float(t, duration, () => t.localPosition.y, endValue, y => { var p = t.localPosition; t.localPosition = new Vector3(p.x, y, p.z); });
 		}
 
 		public static Tweener DOScale(this Transform t, Vector3 endValue, float duration)
 		{
-			return new Tw(duration, t, () => { var a = t.localScale; return e => t.localScale = Lerp(a, endValue, e); });
+			return new ValueTweener(duration, t, () => { var a = t.localScale; return e => t.localScale = Lerp(a, endValue, e); });
 		}
 
 		public static Tweener DOScale(this Transform t, float endValue, float duration)
@@ -43,13 +43,13 @@ namespace DG.Tweening
 
 		public static Tweener DOScaleY(this Transform t, float endValue, float duration)
 		{
-			return Tw.Float(t, duration, () => t.localScale.y, endValue, y => { var s = t.localScale; t.localScale = new Vector3(s.x, y, s.z); });
+			return ValueTweener.Float(t, duration, () => t.localScale.y, endValue, y => { var s = t.localScale; t.localScale = new Vector3(s.x, y, s.z); });
 		}
 
 		// Fast: the shortest turn to endValue on each axis; LocalAxisAdd: endValue is added to the current angles.
 		public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
 		{
-			return new Tw(duration, t, () =>
+			return new ValueTweener(duration, t, () =>
 			{
 				var a = t.localRotation.eulerAngles;
 				var b = mode == RotateMode.LocalAxisAdd
@@ -65,7 +65,7 @@ namespace DG.Tweening
 		// last by 180° ± randomness; ends exactly at the start.
 		public static Tweener DOShakePosition(this Transform t, float duration, float strength, int vibrato, float randomness)
 		{
-			return new Tw(duration, t, () =>
+			return new ValueTweener(duration, t, () =>
 			{
 				var a = t.localPosition;
 				int n = Math.Max(2, (int)(vibrato * duration));
@@ -90,7 +90,7 @@ namespace DG.Tweening
 		// Adds only its own change each frame, so it composes with other moves of the same transform.
 		public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 byValue, float duration)
 		{
-			return new Tw(duration, t, () =>
+			return new ValueTweener(duration, t, () =>
 			{
 				float last = 0f;
 				return e =>
@@ -108,7 +108,7 @@ namespace DG.Tweening
 	{
 		static Tweener Fade(Graphic g, float endValue, float duration)
 		{
-			return Tw.Float(g, duration, () => g.color.a, endValue, a => { var c = g.color; g.color = new Color(c.r, c.g, c.b, a); });
+			return ValueTweener.Float(g, duration, () => g.color.a, endValue, a => { var c = g.color; g.color = new Color(c.r, c.g, c.b, a); });
 		}
 
 		public static Tweener DOFade(this Image target, float endValue, float duration) => Fade(target, endValue, duration);
@@ -120,12 +120,12 @@ namespace DG.Tweening
 		// Types endValue in, letter by letter.
 		public static Tweener DOText(this Text target, string endValue, float duration)
 		{
-			return new Tw(duration, target, () => e => target.text = endValue.Substring(0, (int)Math.Round(endValue.Length * e)));
+			return new ValueTweener(duration, target, () => e => target.text = endValue.Substring(0, (int)Math.Round(endValue.Length * e)));
 		}
 
 		public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration)
 		{
-			return new Tw(duration, target, () =>
+			return new ValueTweener(duration, target, () =>
 			{
 				var a = target.sizeDelta;
 				return e => target.sizeDelta = new Vector2(a.x + (endValue.x - a.x) * e, a.y + (endValue.y - a.y) * e);

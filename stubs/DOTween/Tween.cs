@@ -116,12 +116,12 @@ namespace DG.Tweening
 	}
 
 	// A tweener whose start is read by 'begin', which answers the setter for the eased progress.
-	internal sealed class Tw : Tweener
+	internal sealed class ValueTweener : Tweener
 	{
 		readonly Func<Action<float>> begin;
 		Action<float> set;
 
-		internal Tw(float duration, UnityEngine.Object target, Func<Action<float>> begin) : base(duration, target)
+		internal ValueTweener(float duration, UnityEngine.Object target, Func<Action<float>> begin) : base(duration, target)
 		{
 			this.begin = begin;
 		}
@@ -132,7 +132,7 @@ namespace DG.Tweening
 
 		internal static Tweener Float(UnityEngine.Object target, float duration, Func<float> get, float to, Action<float> set)
 		{
-			return new Tw(duration, target, () => { float a = get(); return e => set(a + (to - a) * e); });
+			return new ValueTweener(duration, target, () => { float a = get(); return e => set(a + (to - a) * e); });
 		}
 	}
 
@@ -235,7 +235,7 @@ namespace DG.Tweening
 
 		public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration)
 		{
-			return Tw.Float(null, duration, () => startValue, endValue, x => setter(x));
+			return ValueTweener.Float(null, duration, () => startValue, endValue, x => setter(x));
 		}
 
 		public static bool IsTweening(object target)
