@@ -27,11 +27,7 @@ namespace QUADETRA.QUADETRATallador
 
 		public string fieldName { get; set; }
 
-
-
 		public string fieldDataType { get; set; }
-
-
 
 		public string fieldAttribute { get; set; }
 
