@@ -44,7 +44,7 @@ namespace QUADETRA.QUADETRATallador
                 {
                     Loom.DispatchToMainThread(() =>
                     {
-                        callback(dbObjectList); 
+                        callback(dbObjectList);
                     });
                     return;
                 }
