@@ -33,7 +33,7 @@ namespace QUADETRA.QUADETRATallador
 		private string dbPath;
 		private System.Int64 lastInsertRowId;
 
-		public DB(string databaseName, int databaseVersion) 
+		public DB(string databaseName, int databaseVersion)
 		{
 			if(string.IsNullOrEmpty(databaseName))
 			{
