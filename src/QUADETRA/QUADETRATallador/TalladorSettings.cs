@@ -35,7 +35,7 @@ namespace QUADETRA.QUADETRATallador
 
             // Overwrites dbObjects with the scan result, so the list stored in settings follows
             // whatever files exist now.
-            dbObjects = GetDatabaseObjectsClassNames();        
+            dbObjects = GetDatabaseObjectsClassNames();
 
             if (dbObjects.Length == 0)
             {
@@ -46,7 +46,7 @@ namespace QUADETRA.QUADETRATallador
             Logger.v(Logger.Type.DB, "Creating database " + dbName + ", using the following objects:\n" + string.Join(", ", dbObjects));
             // Ensures StreamingAssets exists before tables are created.
             string streamingAssetsPath = UnityEngine.Application.dataPath + "/StreamingAssets";
-            
+
             if (!Directory.Exists(streamingAssetsPath))
             {
                 Directory.CreateDirectory(streamingAssetsPath);
@@ -135,7 +135,7 @@ namespace QUADETRA.QUADETRATallador
 
                 // Existing rows are deleted before parsing; if parsing then throws, the table
                 // stays empty.
-                MethodInfo dbDeleteAll = dbType.GetMethod("DeleteAll").MakeGenericMethod(objectType);  
+                MethodInfo dbDeleteAll = dbType.GetMethod("DeleteAll").MakeGenericMethod(objectType);
                 dbDeleteAll.Invoke(db, null);
 
                 string csvData = File.ReadAllText(defaultDataFile);
