@@ -651,27 +651,27 @@ namespace QUADETRA.QUADETRATallador
 			List<TableColumn> tableColumns = new List<TableColumn>();
 			PropertyInfo[] properties = typeof(T).GetProperties(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
 
-			foreach(var info in properties)
+			foreach(var property in properties)
 			{
-				TableColumn fun = new TableColumn(info);
-				tableColumns.Add(fun);
+				TableColumn column = new TableColumn(property);
+				tableColumns.Add(column);
 			}
 
 			//CREATE TABLE IF NOT EXISTS modelName(columnName COLUMN_CHECK CONSTRAINT, ...);
 			string queryString = "CREATE TABLE IF NOT EXISTS " + typeof(T).Name + "(";
 			// A type with no properties makes the index -1 and throws.
-			TableColumn lastfunc = tableColumns[tableColumns.Count-1];
-			foreach(TableColumn func in tableColumns)
+			TableColumn lastColumn = tableColumns[tableColumns.Count-1];
+			foreach(TableColumn column in tableColumns)
 			{
-				string col = func.fieldName;
-				string colType = func.fieldDataType;
+				string col = column.fieldName;
+				string colType = column.fieldDataType;
 				queryString += string.Format("{0} {1} CHECK(typeof({2}) = '{3}' or typeof({4}) = 'null')", col, colType, col, colType, col);
 
-				string colAttribute = func.fieldAttribute;
+				string colAttribute = column.fieldAttribute;
 				queryString += !string.IsNullOrEmpty(colAttribute) && colAttribute == "primary" ? " PRIMARY KEY" : " DEFAULT null";
 
 				// Compared by reference, so only the final column goes without a trailing comma.
-				if(!func.Equals(lastfunc))
+				if(!column.Equals(lastColumn))
 				{
 					queryString += ",";
 				}
