@@ -668,7 +668,7 @@ namespace QUADETRA.QUADETRATallador
 				queryString += string.Format("{0} {1} CHECK(typeof({2}) = '{3}' or typeof({4}) = 'null')", col, colType, col, colType, col);
 
 				string colAttribute = column.fieldAttribute;
-				queryString += !string.IsNullOrEmpty(colAttribute) && colAttribute == "primary" ? " PRIMARY KEY" : " DEFAULT null";
+				queryString += !string.IsNullOrEmpty(colAttribute) && colAttribute == TableColumn.ATTRIBUTE_PRIMARY_KEY ? " PRIMARY KEY" : " DEFAULT null";
 
 				// Compared by reference, so only the final column goes without a trailing comma.
 				if(!column.Equals(lastColumn))
