@@ -185,8 +185,7 @@ namespace QUADETRA.QUADETRATallador
 		/// </summary>
 		private List<object> CastGenericListToObjectList<T>(List<T> obj)
 		{
-			List<object> castedObjectList = obj.Cast<object>().ToList<object>();
-			return castedObjectList;
+			return obj.Cast<object>().ToList<object>();
 		}
 
 
