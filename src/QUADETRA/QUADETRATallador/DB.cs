@@ -183,9 +183,9 @@ namespace QUADETRA.QUADETRATallador
 		/// Lets InsertAll, which takes List&lt;object&gt;, receive a list read as List&lt;T&gt;
 		/// through reflection.
 		/// </summary>
-		private List<object> CastGenericListToObjectList<T>(List<T> obj)
+		private List<object> CastGenericListToObjectList<T>(List<T> list)
 		{
-			return obj.Cast<object>().ToList<object>();
+			return list.Cast<object>().ToList<object>();
 		}
 
 
