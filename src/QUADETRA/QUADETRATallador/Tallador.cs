@@ -349,8 +349,7 @@ namespace QUADETRA.QUADETRATallador
         /// </summary>
         public object ExecuteScalarSync(String query, params object[] args)
         {
-            var result = db.ExecuteScalar(query, args);
-            return result;
+            return db.ExecuteScalar(query, args);
         }
 
         /// <summary>
