@@ -41,9 +41,9 @@ namespace QUADETRA.QUADETRATallador
         /// </summary>
         private Tallador()
         {
-            TalladorSettings sObj = SettingsObject<TalladorSettings>.Instance;
-            string dbName = sObj.dbName;
-            int currDbVer = sObj.dbVersion;
+            TalladorSettings settings = SettingsObject<TalladorSettings>.Instance;
+            string dbName = settings.dbName;
+            int currDbVer = settings.dbVersion;
             db = new DB(dbName, currDbVer);
 
             // Upgrade runs only when the settings version is above the stored one, so a lower or
@@ -53,7 +53,7 @@ namespace QUADETRA.QUADETRATallador
                 UnityEngine.Debug.Log("dbVersion: " + currDbVer + " TalladorPrefs.DatabaseVersion: " + TalladorPrefs.DatabaseVersion);
                 // UpgradeDatabase receives the keep-on-upgrade list, so tables named there are
                 // handled differently from the rest of dbObjects.
-                db.UpgradeDatabase(dbName, currDbVer, sObj.dbObjects, sObj.dbObjectsToKeepOnUpgrade);
+                db.UpgradeDatabase(dbName, currDbVer, settings.dbObjects, settings.dbObjectsToKeepOnUpgrade);
             }
         }
 
