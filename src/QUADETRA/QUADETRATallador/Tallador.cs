@@ -385,7 +385,5 @@ namespace QUADETRA.QUADETRATallador
                 }
             }, ThreadPriority.Normal, true);
         }
-
-
     }
 }
