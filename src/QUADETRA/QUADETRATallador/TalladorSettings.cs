@@ -180,8 +180,8 @@ namespace QUADETRA.QUADETRATallador
             // Resolved as RestoreTable resolves the CSV names, so an assembly-qualified file name
             // reaches a class defined in another assembly.
             Type objectType = Type.GetType(databaseObjectClassName);
-            MethodInfo createTableMethodMethod = typeof(DB).GetMethod("CreateTable").MakeGenericMethod(objectType);
-            createTableMethodMethod.Invoke(new DB(dbName, dbVersion), new object[0]);
+            MethodInfo createTableMethod = typeof(DB).GetMethod("CreateTable").MakeGenericMethod(objectType);
+            createTableMethod.Invoke(new DB(dbName, dbVersion), new object[0]);
         }
     }
 }
