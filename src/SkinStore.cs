@@ -12,8 +12,6 @@ public class SkinStore : MonoBehaviour
     public Text buyButtonPriceText;
     public bool isActive;
 
-  
-
     /// <summary>
     /// Builds the store once and starts hidden; ActivateSkinStore shows it later.
     /// </summary>
@@ -45,9 +43,6 @@ public class SkinStore : MonoBehaviour
     public void ActivateSkinStore()
     {
         gameObject.SetActive(true);
-       
-       
-            
 
         WeatherManager.Instance.DisableCurrWeather();
         SingletonGO<GameManager>.Instance.TransitionScript.DisableTransition();
