@@ -83,18 +83,18 @@ public class SkinStore : MonoBehaviour
             buyButton.gameObject.SetActive(false);
             // Sets the component enabled state as well as the object visibility so it matches the
             // buttons shown.
-            playButton.enabled=(true);
-            cameraButton.enabled = (true);
-            buyButton.enabled=(false);
+            playButton.enabled = true;
+            cameraButton.enabled = true;
+            buyButton.enabled = false;
         }
         else
         {
             playButton.gameObject.SetActive(false);
             cameraButton.gameObject.SetActive(false);
             buyButton.gameObject.SetActive(true);
-            playButton.enabled =(false);
-            cameraButton.enabled =(false);
-            buyButton.enabled =(true);
+            playButton.enabled = false;
+            cameraButton.enabled = false;
+            buyButton.enabled = true;
             // The price comes from skinsOrder at the current index; that index must stay inside
             // skinsOrder's range.
             buyButtonPriceText.text = SingletonGO<SSManager>.Instance.skinsOrder[SingletonGO<SSManager>.Instance.SS_CurrentSkinIndex].priceString;
