@@ -26,14 +26,14 @@ public class SkinStore : MonoBehaviour
     {
         // Subscribed only while enabled, so swipes update the buttons only when the store is
         // visible.
-        SSManager.onSwiped += new SSManager.SkinSwiped(this.SetButtons);
+        SSManager.onSwiped += SetButtons;
     }
 
     private void OnDisable()
     {
         // A new delegate built from the same method unsubscribes, because delegate equality
         // compares target and method.
-        SSManager.onSwiped -= new SSManager.SkinSwiped(this.SetButtons);
+        SSManager.onSwiped -= SetButtons;
     }
 
     /// <summary>
