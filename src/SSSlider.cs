@@ -463,7 +463,7 @@ public class SSSlider : MonoBehaviour
         }
         else if (SSSlider_DragType == SSManager.SSDragType.Constrained)
         {
-           LerpToSkin(position);
+            LerpToSkin(position);
         }
 
         if (SSSlider_PlaneType == SSSlider_PlaneTypes.Horizontal)
@@ -496,7 +496,7 @@ public class SSSlider : MonoBehaviour
     {
         // Velocity is zeroed each frame so that ScrollRect inertia can't fight the lerp.
         SSSlider_ScrollRect.velocity = Vector2.zero;
-		
+
 		// A frame-rate scaled step: at speed 10 and 60 fps, each frame covers about a sixth of the
 		// remaining distance.
 		float newPosition = Mathf.Lerp(SSSlider_ScrollPanel.anchoredPosition.x, targetPos, Time.deltaTime * SSSlider_LerpSpeed);
