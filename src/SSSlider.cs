@@ -51,7 +51,7 @@ public class SSSlider : MonoBehaviour
     #region METHODS
     #region INIT SSSLIDER
     /// <summary>
-    /// Call before the first Update, because SetClosetSkin writes into SSSlider_Distance, which is
+    /// Call before the first Update, because SetClosestSkin writes into SSSlider_Distance, which is
     /// sized here from skinsOrder.Count.
     /// </summary>
     public void InitSSSlider(SSSlider_PlaneTypes planeType, RectTransform scrollPanel, int lerpSpeed, SSManager.SSIntertiaType intertiaType, bool lockedMode, SSManager.SSDragType dragType, float clickZonePer, SSManager.SSVelocityThreshold velocityThreshold)
@@ -129,7 +129,7 @@ public class SSSlider : MonoBehaviour
         // before drag snapping and button moves use SSSlider_MinSkinIndex.
         CheckLockedSkin();
 
-        SetClosetSkin();
+        SetClosestSkin();
         CheckDrag();
 
         CheckRightButton();
@@ -229,7 +229,7 @@ public class SSSlider : MonoBehaviour
     /// While dragging, picks the neighbour of the skin where the drag began, so a constrained drag
     /// moves at most one skin.
     /// </summary>
-    private void SetConstrainedDraggingClosetSkin() // Constrained Drag "look-to-sides"
+    private void SetConstrainedDraggingClosestSkin() // Constrained Drag "look-to-sides"
     {
         if (SSSlider_isDragging)
         {
@@ -405,7 +405,7 @@ public class SSSlider : MonoBehaviour
     }
     #endregion
 
-    private void SetClosetSkin()
+    private void SetClosestSkin()
     {
         // Loops over skinsOrder.Count but indexes SS_SkinsIndex, so the two collections must be
         // the same length.
@@ -437,7 +437,7 @@ public class SSSlider : MonoBehaviour
         // Constrained Drag
         if (SSSlider_DragType == SSManager.SSDragType.Constrained)
         {
-            SetConstrainedDraggingClosetSkin();
+            SetConstrainedDraggingClosestSkin();
         }
     }
 
