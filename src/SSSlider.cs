@@ -500,8 +500,7 @@ public class SSSlider : MonoBehaviour
 		// A frame-rate scaled step: at speed 10 and 60 fps, each frame covers about a sixth of the
 		// remaining distance.
 		float newPosition = Mathf.Lerp(SSSlider_ScrollPanel.anchoredPosition.x, targetPos, Time.deltaTime * SSSlider_LerpSpeed);
-		Vector3 newPos = new Vector3(newPosition, SSSlider_ScrollPanel.anchoredPosition.y, 0f);
-		SSSlider_ScrollPanel.anchoredPosition = newPos;
+		SSSlider_ScrollPanel.anchoredPosition = new Vector3(newPosition, SSSlider_ScrollPanel.anchoredPosition.y, 0f);
     }
 
     private void ReachedSkin()
