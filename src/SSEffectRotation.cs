@@ -45,10 +45,10 @@ public class SSEffectRotation : MonoBehaviour
 	/// </summary>
 	void Update () 
 	{
-		ClampScale();
+		ClampRotation();
 	}
 
-	void ClampScale()
+	void ClampRotation()
 	{
 		float re = Mathf.Clamp( SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor / Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance), 0, SSEffect_RotationAmount );
 		re = SSEffect_RotationAmount - re;
