@@ -50,16 +50,16 @@ public class SSEffectRotation : MonoBehaviour
 
 	void ClampRotation()
 	{
-		float re = Mathf.Clamp( SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor / Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance), 0, SSEffect_RotationAmount );
-		re = SSEffect_RotationAmount - re;
+		float tilt = Mathf.Clamp( SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor / Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance), 0, SSEffect_RotationAmount );
+		tilt = SSEffect_RotationAmount - tilt;
 		// The tilt flips direction depending on which side of the slider's center the current skin's x lies.
 		if( SingletonGO<SSManager>.Instance.SS_SkinsIndex[ SingletonGO<SSManager>.Instance.SS_CurrentSkinIndex ].position.x < SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.transform.position.x )
 		{
-			transform.localRotation = Quaternion.Euler( 0, 0, -re );
+			transform.localRotation = Quaternion.Euler( 0, 0, -tilt );
 		}
 		else
 		{
-			transform.localRotation = Quaternion.Euler( 0, 0, re );
+			transform.localRotation = Quaternion.Euler( 0, 0, tilt );
 		}
 	}
 }
