@@ -49,8 +49,8 @@ public class SSEffectScale : MonoBehaviour
 		// The value is clamped between the minimum scale and the original x scale before it is
 		// inverted. Example: min distance 100, skin distance 50, factor 2 gives 100/25=4, which
 		// clamps to an original scale of 1. A minimum of 0.5 then gives a scale of 0.5.
-		float re = Mathf.Clamp(Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance) / (SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor), SSEffect_MinimumScale, SSEffect_OriginalScale.x);
-		re = Mathf.Abs( SSEffect_MinimumScale / re);
-		transform.localScale = new Vector3( re, re , re );
+		float scale = Mathf.Clamp(Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance) / (SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor), SSEffect_MinimumScale, SSEffect_OriginalScale.x);
+		scale = Mathf.Abs( SSEffect_MinimumScale / scale);
+		transform.localScale = new Vector3( scale, scale , scale );
 	}
 }
