@@ -52,16 +52,16 @@ public class SSEffectPosition : MonoBehaviour
     {
         // At zero distance the division gives infinity, which the clamp caps at
         // SSEffect_MoveAmount, so the offset becomes 0 when centered.
-        float a = Mathf.Clamp((SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor) / Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance), 0f, SSEffect_MoveAmount);
-        a = SSEffect_MoveAmount - a;
+        float offset = Mathf.Clamp((SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor) / Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance), 0f, SSEffect_MoveAmount);
+        offset = SSEffect_MoveAmount - offset;
         // The sign follows which side of the slider's center the current skin is on.
         if (SingletonGO<SSManager>.Instance.SS_SkinsIndex[SingletonGO<SSManager>.Instance.SS_CurrentSkinIndex].position.x < SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.transform.position.x)
         {
-            transform.localPosition = new Vector3(SSEffect_OriginalPosition.x - a, transform.localPosition.y, transform.localPosition.z);
+            transform.localPosition = new Vector3(SSEffect_OriginalPosition.x - offset, transform.localPosition.y, transform.localPosition.z);
         }
         else
         {
-            transform.localPosition = new Vector3(SSEffect_OriginalPosition.x + a, transform.localPosition.y, transform.localPosition.z);
+            transform.localPosition = new Vector3(SSEffect_OriginalPosition.x + offset, transform.localPosition.y, transform.localPosition.z);
         }
     }
 }
