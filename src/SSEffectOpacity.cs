@@ -81,22 +81,22 @@ public class SSEffectOpacity : MonoBehaviour
     {
 		// Alpha is 1 when a skin sits exactly at center and reaches 0 at skin spacing divided by
 		// the factor.
-		float a = Mathf.Clamp(Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance) / (SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor), 0f, 1f);
-        a = 1f - a;
+		float alpha = Mathf.Clamp(Mathf.Abs(SingletonGO<SSManager>.Instance.SS_SliderInfo.SS_SliderHolder.SSSlider_MinDistance) / (SingletonGO<SSManager>.Instance.SS_SkinDistance / SSEffect_RegionFactor), 0f, 1f);
+        alpha = 1f - alpha;
 
         if (SSEffect_TargetType == TargetObjectType.SSText)
         {
-            SSEffect_Text.color = new Color(SSEffect_Text.color.r, SSEffect_Text.color.g, SSEffect_Text.color.b, a);
+            SSEffect_Text.color = new Color(SSEffect_Text.color.r, SSEffect_Text.color.g, SSEffect_Text.color.b, alpha);
         }
 
         if (SSEffect_TargetType == TargetObjectType.SSSpriteRenderer)
         {
-            SSEffect_SpriteRenderer.color = new Color(SSEffect_SpriteRenderer.color.r, SSEffect_SpriteRenderer.color.g, SSEffect_SpriteRenderer.color.b, a);
+            SSEffect_SpriteRenderer.color = new Color(SSEffect_SpriteRenderer.color.r, SSEffect_SpriteRenderer.color.g, SSEffect_SpriteRenderer.color.b, alpha);
         }
 
 		if (SSEffect_TargetType == TargetObjectType.SSImage)
 		{
-			SSEffect_Image.color = new Color(SSEffect_Image.color.r, SSEffect_Image.color.g, SSEffect_Image.color.b, a);
+			SSEffect_Image.color = new Color(SSEffect_Image.color.r, SSEffect_Image.color.g, SSEffect_Image.color.b, alpha);
 		}
     }
     #endregion
