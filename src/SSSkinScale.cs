@@ -30,7 +30,7 @@ public class SSSkinScale : MonoBehaviour
 		}
 		// The scale is lerped from the maximum at x=500 down to the original at 23 units away.
 		// Example: x=511.5 gives t=0.5.
-		float sk = Mathf.Lerp( SSSkinScale_MaximumScale, SSSkinScale_OriginalScale.x, Mathf.Abs(500 - SSSkinScale_RectTransform.position.x) / 23 );
+		float scale = Mathf.Lerp( SSSkinScale_MaximumScale, SSSkinScale_OriginalScale.x, Mathf.Abs(500 - SSSkinScale_RectTransform.position.x) / 23 );
 		if( Mathf.Abs(500 - SSSkinScale_RectTransform.position.x) < 23 )
 		{
 			if( !SSSkinScale_DoScale )
@@ -39,7 +39,7 @@ public class SSSkinScale : MonoBehaviour
 			}
 			if( SSSkinScale_DoScale )
 			{
-				transform.localScale = new Vector3( sk, sk, sk );
+				transform.localScale = new Vector3( scale, scale, scale );
 			}
 		}
 		else
