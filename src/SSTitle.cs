@@ -16,10 +16,10 @@ public class SSTitle : MonoBehaviour
     /// <summary>
     /// Records the starting font size and position, which SetTitleText falls back to.
     /// </summary>
-    public void InitSSText(bool dyanmicColor = false)
+    public void InitSSText(bool dynamicColor = false)
     {
         SSTitle_Text = GetComponent<Text>();
-        SSTitle_DynamicColor = dyanmicColor;
+        SSTitle_DynamicColor = dynamicColor;
         SSTitle_OriginalFontSize = SSTitle_Text.fontSize;
         SSTitle_OriginalTitlePosition = GetComponent<RectTransform>().localPosition;
     }
