@@ -228,16 +228,16 @@ public class SSManager : SingletonGO<SSManager>{
 	{
 		if(onInitStore != null)
 			onInitStore();
-		
+
 		SS_GraphicRaycaster = transform.parent.GetComponent<GraphicRaycaster>();
 		Vector3 SS_CanvasSize = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
 		SS_screenWidth = SS_CanvasSize.x;
 		SS_screenHeight = SS_CanvasSize.y;
-		
+
 		Input.multiTouchEnabled = false;
-		
+
 		SS_CurrentSkinIndex = -1;
-		
+
 		SS_SliderInfo.SS_SliderHolder.InitSSSlider(
 			SS_SliderInfo.SS_PlaneType,
 			SS_SliderInfo.SS_SliderPanel, 
@@ -248,16 +248,16 @@ public class SSManager : SingletonGO<SSManager>{
 			SS_SliderInfo.SS_ClickabilityZonePercentage,
 			SS_SliderInfo.SS_VelocityThreshold
 		);
-		
+
 		SS_CurrencyInfo.SS_Currency.InitSSCurrency(SS_CurrencyInfo.SS_CurrencyDynamicColor);
-		
+
 		SS_TitleInfo.SS_Title.InitSSText(SS_TitleInfo.SS_Title_DynamicColor);
-		
+
 		SS_DescriptionInfo.SS_Description.InitSSDescription(SS_DescriptionInfo.SS_DescriptionDynamicColor);
-		
+
 		if(SS_Lock != null)
 			SS_Lock.InitSSLock();
-		
+
 		// INITS THE SKINS ON RUN-TIME
 		ExtendedPlayerPrefs.EnableEncryption();
 		InitSkins();
@@ -289,7 +289,7 @@ public class SSManager : SingletonGO<SSManager>{
 			onActivateStore();
 		SetSkinLocks();
 	}
-	
+
 	/// <summary>
 	/// Call this method whenever you want to deactivate the skin store.
 	/// </summary>
@@ -302,7 +302,7 @@ public class SSManager : SingletonGO<SSManager>{
 			SS_SliderInfo.SS_SliderHolder.ForceMoveToSkin(skinsOrder.FindIndex(x => x.skinInfo.skinIndex == GetActiveSkinIndex()));
 		SS_Holder.SetActive(false);
 	}
-	
+
 	/// <summary>
 	/// Set raycasting from ui elements on/off
 	/// </summary>
@@ -328,21 +328,21 @@ public class SSManager : SingletonGO<SSManager>{
 		{
 			if(SS_CurrentSkinIndex != -1)
 				SS_SkinsIndex[SS_CurrentSkinIndex].GetComponent<SSSkin>().SkinIsNotCentered();
-			
+
 			SS_CurrentSkinIndex = skinIndex;
-			
+
 			if(onSwiped != null)
 				onSwiped();
-			
+
 			SSSkin.SSSkinInfo skinInfo = skinsOrder[skinIndex].skinInfo;
-			
+
 			SS_TitleInfo.SS_Title.SetTitleText(skinInfo.title.isActive, skinInfo.title.text, skinInfo.title.color, skinInfo.title.fontSize, skinInfo.title.position);		
 			SS_DescriptionInfo.SS_Description.SetDescriptionText(skinInfo.description.isActive, skinInfo.description.text, skinInfo.description.color, skinInfo.description.fontSize, skinInfo.description.position);
 			SS_CurrencyInfo.SS_Currency.SetCurrencyValue(skinInfo.currency.isActive, skinInfo.currency.text, skinInfo.currency.color, skinInfo.currency.fontSize, skinInfo.currency.position);
-			
+
 			if(SS_Lock != null)
 				SS_Lock.SetLock(isSkinLocked());
-			
+
 			if(SS_ActionButton != null)
 			{	
 				SetActionButton();
@@ -350,7 +350,7 @@ public class SSManager : SingletonGO<SSManager>{
 			SS_SkinsIndex[SS_CurrentSkinIndex].GetComponent<SSSkin>().SkinIsCentered();
 		}
 	}
-	
+
 	/// <summary>
 	/// Sets the skin information, like the currency value, title, description value and deletes the outline if any
 	/// </summary>
@@ -361,19 +361,19 @@ public class SSManager : SingletonGO<SSManager>{
 		{
 			if(SS_CurrentSkinIndex != -1)
 				SS_SkinsIndex[SS_CurrentSkinIndex].GetComponent<SSSkin>().SkinIsNotCentered();
-			
+
 			SSSkin.SSSkinInfo skinInfo = skinsOrder[SS_CurrentSkinIndex].skinInfo;
-			
+
 			if(onSwiped != null)
 				onSwiped();
-			
+
 			SS_TitleInfo.SS_Title.SetTitleText(skinInfo.title.isActive, skinInfo.title.text, skinInfo.title.color, skinInfo.title.fontSize, skinInfo.title.position);		
 			SS_DescriptionInfo.SS_Description.SetDescriptionText(skinInfo.description.isActive, skinInfo.description.text, skinInfo.description.color, skinInfo.description.fontSize, skinInfo.description.position);
 			SS_CurrencyInfo.SS_Currency.SetCurrencyValue(skinInfo.currency.isActive, skinInfo.currency.text, skinInfo.currency.color, skinInfo.currency.fontSize, skinInfo.currency.position);
-			
+
 			if(SS_Lock != null)
 				SS_Lock.SetLock(isSkinLocked());
-			
+
 			if(SS_ActionButton != null)
 			{	
 				SetActionButton();
@@ -381,7 +381,7 @@ public class SSManager : SingletonGO<SSManager>{
 			SS_SkinsIndex[SS_CurrentSkinIndex].GetComponent<SSSkin>().SkinIsCentered();
 		}
 	}
-	
+
 	public void CustomSkinText(int skinIndex, string titleText = "", string descriptionText = "", string currencyText = "")
 	{
 		if(skinsOrder[skinIndex].skinInfo.title.isActive && titleText != string.Empty)
@@ -400,7 +400,7 @@ public class SSManager : SingletonGO<SSManager>{
 			skinsOrder[skinIndex].skinInfo.currency.text = currencyText;
 		}
 	}
-	
+
 	public void CustomSkinText(string title, string titleText = "", string descriptionText = "", string currencyText = "")
 	{
 		if(skinsOrder.Count > 0)
@@ -421,7 +421,7 @@ public class SSManager : SingletonGO<SSManager>{
 		if(SS_ParticleSystem != null)
 			SS_ParticleSystem.Play();
 	}
-	
+
 	public void CheckCurrencyImage(bool set)
 	{
 		if(skinsOrder[SS_CurrentSkinIndex].skinInfo.currency.currencyImage != null && SS_CurrencyInfo.SS_CurrencyImageObject != null)
@@ -453,7 +453,7 @@ public class SSManager : SingletonGO<SSManager>{
 				unlockedIndex.Add(skinsOrder[i].skinInfo.skinIndex);
 			}
 		}
-			
+
 		foreach (RectTransform rTransform in SS_SkinsIndex) {
 			if(unlockedIndex.Contains(rTransform.GetComponent<SSSkin>().skinInfo.skinIndex))
 			{
@@ -461,7 +461,7 @@ public class SSManager : SingletonGO<SSManager>{
 			}
 	    }
 	}
-	
+
 	private void SetActionButton()
 	{
 		foreach(SSActionButton Button in SS_ActionButton)
@@ -503,28 +503,28 @@ public class SSManager : SingletonGO<SSManager>{
 			}
 		}
 	}
-	
+
 	private void InitSkins()
 	{
 		if(skinsOrder.Count > 0)
 		{
 			SS_SkinsIndex = new RectTransform[skinsOrder.Count];
 			int currPos = 0;
-			
+
 			for(int i = 0; i < skinsOrder.Count; i++)
 			{
 				GameObject rectTrans = Instantiate(skinsOrder[i].gameObject, Vector3.zero, Quaternion.identity) as GameObject;
-				
+
 				SS_SkinsIndex[i] = rectTrans.GetComponent<RectTransform>();
-				
+
 				rectTrans.transform.SetParent(SS_SliderInfo.SS_SliderPanel.transform);
 				rectTrans.GetComponent<RectTransform>().transform.localPosition = new Vector3(currPos, 0, 0);
-				
+
 				currPos += SS_SkinDistance;
-				
+
 				SSSkin skin = rectTrans.GetComponent<SSSkin>();
 				skin.InitSkin(SS_SliderInfo.SS_PivotType);
-				
+
 				if(skinsInitType == SkinsInitType.Name)	
 					InitSkinPrefs(skinsOrder[i].skinInfo.title.text, i);
 				else if(skinsInitType == SkinsInitType.Index)	
@@ -595,7 +595,7 @@ public class SSManager : SingletonGO<SSManager>{
             ExtendedPlayerPrefs.Flush();
         }
 	}
-	
+
 	private void InitSkinPrefs(string name, int index)
 	{
 		if(skinsOrder[index].skinInfo.skinType == SSSkin.SSSkinType.AchievementItem ||
@@ -610,7 +610,7 @@ public class SSManager : SingletonGO<SSManager>{
 				}
 				ExtendedPlayerPrefs.SetInt(name, 0);
 				ExtendedPlayerPrefs.SetBool(name + "_InitDone", true);
-				
+
 			}
 		}
 		if(skinsOrder[index].skinInfo.skinType == SSSkin.SSSkinType.DefaultSkin || 
@@ -641,7 +641,7 @@ public class SSManager : SingletonGO<SSManager>{
 				ExtendedPlayerPrefs.SetBool(skinsOrder[index].skinInfo.skinIndex.ToString() + "_InitDone", true);
 			}
 		}
-		
+
 		if(skinsOrder[index].skinInfo.skinType == SSSkin.SSSkinType.DefaultSkin ||
 		   skinsOrder[index].skinInfo.skinType == SSSkin.SSSkinType.RandomGameItem)
 		{
@@ -657,7 +657,7 @@ public class SSManager : SingletonGO<SSManager>{
 			}
 		}
 	}
-	
+
 	/// <summary>
 	/// Check whether the current skin is owned or not
 	/// </summary>
@@ -679,7 +679,7 @@ public class SSManager : SingletonGO<SSManager>{
 		}
 		return false;
 	}
-	
+
 	/// <summary>
 	/// Checks whether the skin at the index skinIndex is owned or not.
 	/// </summary>
@@ -702,7 +702,7 @@ public class SSManager : SingletonGO<SSManager>{
 		}
 		return false;
 	}
-	
+
 	public bool IsSkinOwnedWithIndex(int index)
 	{
 		int check = ExtendedPlayerPrefs.GetInt(index.ToString(), 0);
@@ -716,7 +716,7 @@ public class SSManager : SingletonGO<SSManager>{
 		}
 		return false;
 	}
-	
+
 	/// <summary>
 	/// Check whether the current skin has lock or not
 	/// </summary>
@@ -724,15 +724,15 @@ public class SSManager : SingletonGO<SSManager>{
 	public bool isSkinLocked()
 	{
 		bool check = false;
-		
+
 		if(skinsInitType == SkinsInitType.Name)
 			check = ExtendedPlayerPrefs.GetBool(skinsOrder[SS_CurrentSkinIndex].skinInfo.title.text + "_Locked", false);
 		else if(skinsInitType == SkinsInitType.Index)
 			check = ExtendedPlayerPrefs.GetBool(skinsOrder[SS_CurrentSkinIndex].skinInfo.skinIndex.ToString() + "_Locked", false);
-		
+
 		return check;
 	}
-	
+
 	/// <summary>
 	/// Check whether the skin in at the index skinIndex is locked or not.
 	/// </summary>
@@ -741,15 +741,15 @@ public class SSManager : SingletonGO<SSManager>{
 	public bool isSkinLocked(int index)
 	{
 		bool check = false;
-		
+
 		if(skinsInitType == SkinsInitType.Name)
 			check = ExtendedPlayerPrefs.GetBool(skinsOrder[index].skinInfo.title.text + "_Locked", false);
 		else if(skinsInitType == SkinsInitType.Index)
 			check = ExtendedPlayerPrefs.GetBool(skinsOrder[index].skinInfo.skinIndex.ToString() + "_Locked", false);
-		
+
 		return check;
 	}
-	
+
 	/// <summary>
 	/// Sets the current skin as the active skin.
 	/// </summary>
@@ -758,13 +758,13 @@ public class SSManager : SingletonGO<SSManager>{
 		ExtendedPlayerPrefs.SetInt("ActiveSkinIndex",skinsOrder[SS_CurrentSkinIndex].skinInfo.skinIndex);
 		ExtendedPlayerPrefs.Flush();
 	}
-	
+
 	public void SetActiveSkinIndexOrder(int skinIndex)
 	{
 		ExtendedPlayerPrefs.SetInt("ActiveSkinIndex", skinsOrder[skinIndex].skinInfo.skinIndex);
 		ExtendedPlayerPrefs.Flush();
 	}
-	
+
 	//Use this if you want to rearrange the skins in a different order.
 	/// <summary>
 	/// Sets the index of the active skin.
@@ -775,7 +775,7 @@ public class SSManager : SingletonGO<SSManager>{
 		ExtendedPlayerPrefs.SetInt("ActiveSkinIndex",skinIndex);
 		ExtendedPlayerPrefs.Flush();
 	}
-	
+
 	/// <summary>
 	/// Gets the index of the active skin.
 	/// </summary>
@@ -785,7 +785,7 @@ public class SSManager : SingletonGO<SSManager>{
 		int index = ExtendedPlayerPrefs.GetInt("ActiveSkinIndex",0);
 		return index;
 	}
-	
+
 	/// <summary>
 	/// Gets the name of the active skin.
 	/// </summary>
@@ -794,14 +794,14 @@ public class SSManager : SingletonGO<SSManager>{
 	{
 		int index = skinsOrder.FindIndex(x => x.skinInfo.skinIndex == GetActiveSkinIndex());
 		string skinName = string.Empty;
-		
+
 		if(index != -1)
 			skinName = skinsOrder[index].name;
 		else
 			Debug.LogError("Index Out of Bounds");
 		return skinName;
 	}
-	
+
 	/// <summary>
 	/// Gets the name of the current skin, useful for checking whether we already equipped it or not. Ideally before checking you need to check if the skin is purchased or not
 	/// </summary>
@@ -810,7 +810,7 @@ public class SSManager : SingletonGO<SSManager>{
 	{
 		return skinsOrder[SS_CurrentSkinIndex].skinInfo.title.text;
 	}
-	
+
 	/// <summary>
 	/// Unlock the current skin on run-time.
 	/// </summary>
@@ -822,12 +822,12 @@ public class SSManager : SingletonGO<SSManager>{
 				ExtendedPlayerPrefs.SetBool(skinsOrder[SS_CurrentSkinIndex].skinInfo.title.text + "_Locked", false);
 			else if(skinsInitType == SkinsInitType.Index)
 				ExtendedPlayerPrefs.SetBool(skinsOrder[SS_CurrentSkinIndex].skinInfo.skinIndex.ToString() + "_Locked", false);
-			
+
 			if(SS_Lock != null)
 				SS_Lock.Unlock();
-			
+
 		}
-		
+
 		if(skinsInitType == SkinsInitType.Name)
 			ExtendedPlayerPrefs.SetInt(skinsOrder[SS_CurrentSkinIndex].skinInfo.title.text, 1);
 		else if(skinsInitType == SkinsInitType.Index)
@@ -849,7 +849,7 @@ public class SSManager : SingletonGO<SSManager>{
             CollectablesManager.Instance.SetDoubleCoins();
         }
 	}
-	
+
 	public void UnlockSkin(int skinIndex)
 	{
 		if(isSkinLocked(skinIndex))
@@ -858,11 +858,11 @@ public class SSManager : SingletonGO<SSManager>{
 				ExtendedPlayerPrefs.SetBool(skinsOrder[skinIndex].skinInfo.title.text + "_Locked", false);
 			else if(skinsInitType == SkinsInitType.Index)
 				ExtendedPlayerPrefs.SetBool(skinsOrder[skinIndex].skinInfo.skinIndex.ToString() + "_Locked", false);
-			
+
 			if(SS_Lock != null)
 				SS_Lock.Unlock();
 		}
-		
+
 		if(skinsInitType == SkinsInitType.Name)
 			ExtendedPlayerPrefs.SetInt(skinsOrder[skinIndex].skinInfo.title.text, 1);
 		else if(skinsInitType == SkinsInitType.Index)
@@ -875,7 +875,7 @@ public class SSManager : SingletonGO<SSManager>{
 			SS_SkinsIndex[skinIndex].GetComponent<SSSkin>().Unlock3DSkinAnimation(unlockedShader);
 			SetSkinInformation(true);
 		}
-		
+
 		SetSkinLocks(true, skinIndex);
 		if (skinsOrder[skinIndex].skinInfo.skinIndex == 29)
         {
@@ -883,7 +883,7 @@ public class SSManager : SingletonGO<SSManager>{
             CollectablesManager.Instance.SetDoubleCoins();
         }
 	}
-	
+
 	public void UnlockSkinNew(int skinIndex)
 	{
 		ExtendedPlayerPrefs.SetInt(skinIndex.ToString(), 1);
@@ -897,7 +897,7 @@ public class SSManager : SingletonGO<SSManager>{
 		}
 		SetSkinLocks(true, Ix);
 	}
-	
+
 	//Returns a string in the format "3/7"
 	public string GetOwnedSkins()
 	{
@@ -908,7 +908,7 @@ public class SSManager : SingletonGO<SSManager>{
 			if(skinsOrder[i].skinInfo.skinType != SSSkin.SSSkinType.ComingSoon && skinsOrder[i].skinInfo.skinType != SSSkin.SSSkinType.RandomGameItem)
 			{
 				TotalReal++;
-				
+
 				if(IsSkinOwned(i))
 					ownedSkins.Add(i);
 			}
@@ -965,7 +965,7 @@ public class SSManager : SingletonGO<SSManager>{
 			return ExtendedPlayerPrefs.GetInt(SS_CurrencyPrefsName, 0);
 		return 0;
 	}
-	
+
 	public void UpdateMyCurrency(int amount)
 	{
 		if(SS_CurrencyPrefsName != string.Empty)
