@@ -782,8 +782,7 @@ public class SSManager : SingletonGO<SSManager>{
 	/// <returns>The active skin index.</returns>
 	public int GetActiveSkinIndex()
 	{
-		int index = ExtendedPlayerPrefs.GetInt("ActiveSkinIndex",0);
-		return index;
+		return ExtendedPlayerPrefs.GetInt("ActiveSkinIndex",0);
 	}
 
 	/// <summary>
@@ -954,9 +953,7 @@ public class SSManager : SingletonGO<SSManager>{
             }
         }
 
-        int randomIndex = unlockedSkinsNoDefault[UnityEngine.Random.Range(0, unlockedSkinsNoDefault.Count)];
-
-        return randomIndex;
+        return unlockedSkinsNoDefault[UnityEngine.Random.Range(0, unlockedSkinsNoDefault.Count)];
     }
 
     public int GetMyCurrency()
