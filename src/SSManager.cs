@@ -513,7 +513,7 @@ public class SSManager : SingletonGO<SSManager>{
 
 			for(int i = 0; i < skinsOrder.Count; i++)
 			{
-				GameObject rectTrans = Instantiate(skinsOrder[i].gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject rectTrans = Instantiate(skinsOrder[i].gameObject, Vector3.zero, Quaternion.identity);
 
 				SS_SkinsIndex[i] = rectTrans.GetComponent<RectTransform>();
 
