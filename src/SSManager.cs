@@ -513,16 +513,16 @@ public class SSManager : SingletonGO<SSManager>{
 
 			for(int i = 0; i < skinsOrder.Count; i++)
 			{
-				GameObject rectTrans = Instantiate(skinsOrder[i].gameObject, Vector3.zero, Quaternion.identity);
+				GameObject skinObject = Instantiate(skinsOrder[i].gameObject, Vector3.zero, Quaternion.identity);
 
-				SS_SkinsIndex[i] = rectTrans.GetComponent<RectTransform>();
+				SS_SkinsIndex[i] = skinObject.GetComponent<RectTransform>();
 
-				rectTrans.transform.SetParent(SS_SliderInfo.SS_SliderPanel.transform);
-				rectTrans.GetComponent<RectTransform>().transform.localPosition = new Vector3(currPos, 0, 0);
+				skinObject.transform.SetParent(SS_SliderInfo.SS_SliderPanel.transform);
+				skinObject.GetComponent<RectTransform>().transform.localPosition = new Vector3(currPos, 0, 0);
 
 				currPos += SS_SkinDistance;
 
-				SSSkin skin = rectTrans.GetComponent<SSSkin>();
+				SSSkin skin = skinObject.GetComponent<SSSkin>();
 				skin.InitSkin(SS_SliderInfo.SS_PivotType);
 
 				if(skinsInitType == SkinsInitType.Name)	
