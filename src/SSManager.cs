@@ -464,41 +464,41 @@ public class SSManager : SingletonGO<SSManager>{
 
 	private void SetActionButton()
 	{
-		foreach(SSActionButton Button in SS_ActionButton)
+		foreach(SSActionButton actionButton in SS_ActionButton)
 		{
 			if(skinsOrder[SS_CurrentSkinIndex].skinInfo.skinType == SSSkin.SSSkinType.IAPItem || 
 			   skinsOrder[SS_CurrentSkinIndex].skinInfo.skinType == SSSkin.SSSkinType.GameItem)
 			{
 				if(IsSkinOwned())
 				{
-					Button.SetButtonType(SSActionButton.SSActionButtonType.Play);
+					actionButton.SetButtonType(SSActionButton.SSActionButtonType.Play);
 				}
 				else
 				{
-					Button.SetButtonType(SSActionButton.SSActionButtonType.Buy);
+					actionButton.SetButtonType(SSActionButton.SSActionButtonType.Buy);
 				}
 			}
 			if(skinsOrder[SS_CurrentSkinIndex].skinInfo.skinType == SSSkin.SSSkinType.RandomGameItem || 
 			   skinsOrder[SS_CurrentSkinIndex].skinInfo.skinType == SSSkin.SSSkinType.DefaultSkin )
 			{
-				Button.SetButtonType(SSActionButton.SSActionButtonType.Play);
+				actionButton.SetButtonType(SSActionButton.SSActionButtonType.Play);
 			}
 			if(skinsOrder[SS_CurrentSkinIndex].skinInfo.skinType == SSSkin.SSSkinType.ComingSoon)
 			{
-				Button.SetButtonType(SSActionButton.SSActionButtonType.Disabled);
+				actionButton.SetButtonType(SSActionButton.SSActionButtonType.Disabled);
 			}
 			if(skinsOrder[SS_CurrentSkinIndex].skinInfo.skinType == SSSkin.SSSkinType.AchievementItem)
 			{
-				if(Button.CheckAchievementCondition())
+				if(actionButton.CheckAchievementCondition())
 				{
 					if(IsSkinOwned())
-						Button.SetButtonType(SSActionButton.SSActionButtonType.Play);
+						actionButton.SetButtonType(SSActionButton.SSActionButtonType.Play);
 					else
-						Button.SetButtonType(SSActionButton.SSActionButtonType.Buy);
+						actionButton.SetButtonType(SSActionButton.SSActionButtonType.Buy);
 				}
 				else
 				{
-					Button.SetButtonType(SSActionButton.SSActionButtonType.Buy);
+					actionButton.SetButtonType(SSActionButton.SSActionButtonType.Buy);
 				}
 			}
 		}
