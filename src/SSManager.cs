@@ -887,14 +887,14 @@ public class SSManager : SingletonGO<SSManager>{
 	{
 		ExtendedPlayerPrefs.SetInt(skinIndex.ToString(), 1);
 		ExtendedPlayerPrefs.Flush();
-		int Ix = skinsOrder.FindIndex(x => x.skinInfo.skinIndex == skinIndex);
+		int orderIndex = skinsOrder.FindIndex(x => x.skinInfo.skinIndex == skinIndex);
 
 		if (SS_Holder.activeSelf)
 		{
-			SS_SkinsIndex[Ix].GetComponent<SSSkin>().Unlock3DSkinAnimation(unlockedShader);
+			SS_SkinsIndex[orderIndex].GetComponent<SSSkin>().Unlock3DSkinAnimation(unlockedShader);
 			SetSkinInformation(true);
 		}
-		SetSkinLocks(true, Ix);
+		SetSkinLocks(true, orderIndex);
 	}
 
 	//Returns a string in the format "3/7"
