@@ -939,7 +939,7 @@ public class SSManager : SingletonGO<SSManager>{
 
     public int PlayRandomSkin()
     {
-        List<int> unlockedSkinsNoDefault = new List<int>();
+        List<int> ownedSkinIndexes = new List<int>();
         for (int i = 0; i < skinsOrder.Count; i++)
         {
             int check = 0;
@@ -949,11 +949,11 @@ public class SSManager : SingletonGO<SSManager>{
                 check = ExtendedPlayerPrefs.GetInt(skinsOrder[i].skinInfo.skinIndex.ToString(), 0);
             if (check == 1 && skinsOrder[i].skinInfo.skinType != SSSkin.SSSkinType.ComingSoon && skinsOrder[i].skinInfo.skinType != SSSkin.SSSkinType.RandomGameItem)
             {
-                unlockedSkinsNoDefault.Add(skinsOrder[i].skinInfo.skinIndex);
+                ownedSkinIndexes.Add(skinsOrder[i].skinInfo.skinIndex);
             }
         }
 
-        return unlockedSkinsNoDefault[UnityEngine.Random.Range(0, unlockedSkinsNoDefault.Count)];
+        return ownedSkinIndexes[UnityEngine.Random.Range(0, ownedSkinIndexes.Count)];
     }
 
     public int GetMyCurrency()
