@@ -442,13 +442,13 @@ public class SSManager : SingletonGO<SSManager>{
 		}
 		else { if(SS_DescriptionInfo.SS_DescriptionImageObject != null) SS_DescriptionInfo.SS_DescriptionImageObject.enabled = set; }
 	}
-	private void SetSkinLocks(bool unlocking = false, int SkinIndex = -1)
+	private void SetSkinLocks(bool unlocking = false, int skippedIndex = -1)
 	{
 		List<int> unlockedIndex = new List<int>();
 
 		for (int i = 0; i < skinsOrder.Count; i++)
 		{
-			if (IsSkinOwned(i) && i != SkinIndex)
+			if (IsSkinOwned(i) && i != skippedIndex)
 			{
 				unlockedIndex.Add(skinsOrder[i].skinInfo.skinIndex);
 			}
