@@ -40,7 +40,7 @@ public class SSEffectRotation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Tilt is largest when the drag distance is zero and falls to zero as the drag grows. Example:
+	/// Tilt is zero while the skin sits at the centre and grows to the full amount as it moves away. Example:
 	/// factor 0.2, min distance 100, distance 10 gives 0.5, so an amount of 15 leaves 14.5 degrees.
 	/// </summary>
 	void Update () 
