@@ -23,7 +23,7 @@ public class Buffers : MonoBehaviour
         snow_Buffer.SetActive(false);
         candy_Buffer.SetActive(false);
         robot_Buffer.SetActive(false);
-	}
+    }
 
     public void ActivateBuffer()
     {
