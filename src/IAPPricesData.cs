@@ -6,7 +6,7 @@ using System;
 public static class IAPPricesData {
 
     private static Dictionary<IAPProductEnum, string> productEnumToProductId;
-	private static Dictionary<string, string> productIdToProductPrice;
+    private static Dictionary<string, string> productIdToProductPrice;
     private static bool isActive = false;
 
     /// <summary>
@@ -17,7 +17,7 @@ public static class IAPPricesData {
         if(isActive)
             return;
 
-		productIdToProductPrice = new Dictionary<string, string>();
+        productIdToProductPrice = new Dictionary<string, string>();
 
         productEnumToProductId = IAPAndroidProductIdDict.ProductEnumToProductId;
 
