@@ -51,7 +51,6 @@ public class GameUI : MonoBehaviour {
                                     .Append( coinText.transform.DOScale( 1.3f, 0.18f ).SetEase( Ease.InSine ) )
                                     .Append( coinText.transform.DOScale( 1f, 0.18f ).SetEase( Ease.OutSine ) );
     }
-        
 
     public void UpdateScoreText( int score ) {
         this.currScoreText.text = score.ToString();
