@@ -28,8 +28,6 @@ public class GiftUI : MonoBehaviour {
     Sequence fadeOutSeq;
 
     private GiftManager m_giftManager;
-    
-
 
     void Awake() {
         // As with the prize machine, a duplicate destroys itself and leaves Instance as it is.
@@ -92,7 +90,7 @@ public class GiftUI : MonoBehaviour {
             GamePrefs.SetCurrentGiftSeqIndex( giftSeqIndex );
             firstGifts = true;
         }
-        
+
         // Hiding the button stops a second tap from starting another gift during the animation.
         freeGiftButton.gameObject.SetActive( false );
         freeGiftButtonImage.gameObject.SetActive( false );
