@@ -7,12 +7,7 @@ public class GooglePlayButtonScript : BaseInternetButtonScript
 
     private void Awake()
     {
-          
     }
-
-   
-
-
 
     protected override void ButtonClickAction()
     {
