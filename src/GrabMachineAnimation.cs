@@ -42,7 +42,7 @@ public class GrabMachineAnimation : MonoBehaviour {
         prizePlayButton.gameObject.SetActive(false);
         prizeCameraButton.gameObject.SetActive(false);
         prizeTryAgainButton.gameObject.SetActive(false);
-        
+
         isAnimating = false;
     }
 
@@ -59,7 +59,7 @@ public class GrabMachineAnimation : MonoBehaviour {
         }
     }
 
-	public void ActivateGrabMachineAnimation() {
+    public void ActivateGrabMachineAnimation() {
         isAnimating = true;
 
         int prevCoins = GamePrefs.GetCoins();
@@ -73,7 +73,7 @@ public class GrabMachineAnimation : MonoBehaviour {
         CollectablesManager.Instance.RefreshCoins();
 
         coinsText.text = newCoins.ToString();
-        
+
         prizeRaffleButton.gameObject.SetActive(false);
         prizeExitButton.gameObject.SetActive(false);
 
@@ -151,7 +151,7 @@ public class GrabMachineAnimation : MonoBehaviour {
                 SoundManager.Instance.PlaySound(SoundManager.Instance.Prize_WinPrize);
                 machine.SetActive(false);
                 machineThePrize.SetActive(false);
-                
+
                 foreach(Prize prize in machinePrizeArr) {
                     prize.DoPrizeExplosion();
                 }
