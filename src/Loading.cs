@@ -37,8 +37,6 @@ public class Loading : MonoBehaviour
         Cockpit.OnProgress -= new Action<int, string>(this.OnProgress);
     }
 
-
-
     private void Start()
     {
         ObjectPoolingManager.CreatePools(false);
@@ -48,10 +46,6 @@ public class Loading : MonoBehaviour
 
     private IEnumerator LoadScene()
     {
- 
-
-
-
         this.async = SceneManager.LoadSceneAsync("gameScene");
         // Holds the scene at its ready point; it only switches once Cockpit_OnInitialized sets
         // this back to true.
@@ -59,8 +53,6 @@ public class Loading : MonoBehaviour
         yield return this.async;
 
     }
-
-
 
     /// <summary>
     /// Assumes LoadScene has already set async; if initialization fires before Start runs, async is
@@ -77,8 +69,8 @@ public class Loading : MonoBehaviour
     {
         // Maps 0..100 percent onto a bar width of 0..1000 units, e.g. 45 gives 450.
         float value = Mathf.Lerp(0f, 1000f, percentage/ 100f);
-      
+
         loadingRect.sizeDelta=(new Vector2(value, 100f));
-       loadingText.text = percentage.ToString()+"%";
+        loadingText.text = percentage.ToString()+"%";
     }
 }
