@@ -18,21 +18,15 @@ public class NewRecord : MonoBehaviour
     private Image newRecordImage;
     private Sequence newRecordSeq;
 
-
-
-
-
     private void Awake()
     {
         // Collapsed vertically so the sequence can grow it from zero height.
         strip.transform.localScale=(new Vector3(1f, 0f, 1f));
-       
-       
+
         // Starts off-screen left; the sequence moves it to x 0 and then out to x 2000.
         newRecordImage.transform.localPosition=(new Vector3(-2000f, 10f, 0f));
     }
 
-   
     public void ActivateNewRecord()
     {
         strip.gameObject.SetActive(true);
@@ -53,7 +47,6 @@ public class NewRecord : MonoBehaviour
                 // Restores the Awake start state so the banner can be replayed.
                 strip.transform.localScale = new Vector3(1f, 0f, 1f);
 
-                
                 newRecordImage.transform.localPosition = new Vector3(-2000f, 10f, 0f);
                 strip.gameObject.SetActive(false);
                 newRecordImage.gameObject.SetActive(false);
