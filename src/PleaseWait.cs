@@ -11,16 +11,10 @@ public class PleaseWait : MonoBehaviour
     public void ActivatePleaseWait()
     {
         gameObject.SetActive(true);
-  
     }
 
     public void DisablePleaseWait()
     {
         gameObject.SetActive(false);
-     
     }
-
-
-
-
 }
