@@ -9,7 +9,6 @@ public class Settings : MonoBehaviour
 
     public RestoreIAPButtonScript restoreButtonScript;
     private bool isActive;
-  
 
     public void ActivateSettings()
     {
