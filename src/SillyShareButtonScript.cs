@@ -32,7 +32,7 @@ public class SillyShareButtonScript : BaseInternetButtonScript
                 break;
             case InviteType.PrizeMachineScreen:
                 SillyProductUtils.ShowInviteView(PrizeMachineManager.Instance.GetCurrPrizeName() + "! #SillySlide");
-              break;
+                break;
             case InviteType.SkinStoreScreen:
                 SillyProductUtils.ShowInviteView(SingletonGO<SSManager>.Instance.GetCurrSkinName() + "! #SillySlide");
                 break;
@@ -42,8 +42,6 @@ public class SillyShareButtonScript : BaseInternetButtonScript
                 break;
             default:
                 break;
-   
         }
-       
     }
 }
