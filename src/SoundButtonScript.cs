@@ -14,22 +14,16 @@ public class SoundButtonScript : BaseButtonScript
 
     private void Start()
     {
-      
-
         // Sets the icon to match the stored setting; the volume itself is not set here.
         if (GamePrefs.GetSound())
         {
-      
             soundImage.sprite = soundOn;
         }
         else
         {
-    
             soundImage.sprite = soundOff;
         }
     }
-
-
 
     protected override void ButtonClickAction()
     {
@@ -50,12 +44,4 @@ public class SoundButtonScript : BaseButtonScript
                 break;
         }
     }
-
-
-   
-
-
-
- 
-
 }
