@@ -14,9 +14,6 @@ using UnityEngine.UI;
 /// </summary>
 public class Strip : BaseInternetButtonScript
 {
-
-
-
     private Sequence stripOpenSeq;
     private Sequence stripCloseSeq;
     private Sequence iconSeq;
@@ -66,7 +63,6 @@ public class Strip : BaseInternetButtonScript
 
     private void ResetStrip()
     {
-       
         currStripPreset.stripType = StripManager.StripType.None;
         // Width 2000 with zero height; the open animation grows the height to targetStripHeight.
         stripRect.sizeDelta=(new Vector2(2000f, 0f));
@@ -88,8 +84,7 @@ public class Strip : BaseInternetButtonScript
             return;
         }
 
-       
-            gameObject.SetActive(true);
+        gameObject.SetActive(true);
         isActive = true;
         if (stripPreset.stripType==StripManager.StripType.BLUE_CharIAP)
         {
@@ -127,11 +122,9 @@ public class Strip : BaseInternetButtonScript
 
         stripImage.color = stripPreset.stripColor;
         this.SetText(stripPreset);
-      
 
         if (stripPreset.stripIcon != null)
         {
-           
             stripIcon.sprite = stripPreset.stripIcon;
             stripIcon.SetNativeSize();
         }
@@ -199,8 +192,6 @@ public class Strip : BaseInternetButtonScript
             case StripManager.StripType.None:
                 break;
             case StripManager.StripType.BLUE_CoinsToGo:
-                
-               
                 // Shows how many coins are left to reach 500; one coin gets singular text, and at
                 // 500 or more the number is zero or negative.
                 int coinsToGo= 500 - GamePrefs.GetCoins();
@@ -242,14 +233,7 @@ public class Strip : BaseInternetButtonScript
             case StripManager.StripType.BLUE_ThankYou:
                 stripText.text = preset.stripText;
                 break;
-
-                
-                
-
-
         }
-
-      
     }
 
     private void DoStripAnimation(float delay = 0f)
@@ -347,16 +331,13 @@ public class Strip : BaseInternetButtonScript
             case StripManager.StripType.BLUE_CharIAP:
                 ButtonClicked();
                 break;
-
-
-                
         }
     }
 
     private void NewRecordAction()
     {
         SingletonGO<SoundManager>.Instance.PlaySound(SingletonGO<SoundManager>.Instance.buttonClick);
-      
+
         Cockpit.WillLeaveForActions();
         // Shares the best distance in metres.
         SillyProductUtils.ShowInviteView("OMG! I just sled " + GamePrefs.GetBest().ToString() + "m! #SillySlide");
@@ -370,7 +351,6 @@ public class Strip : BaseInternetButtonScript
         {
             SyncObject<AdsManager>.Instance.ShowRewardedVideo();
         }
-        
     }
 
     private void WinAPrizeAction()
@@ -384,7 +364,7 @@ public class Strip : BaseInternetButtonScript
         SingletonGO<SoundManager>.Instance.PlaySound(SingletonGO<SoundManager>.Instance.buttonClick);
         GamePrefs.SetRateUsClicked();
         Cockpit.WillLeaveForActions();
-       Application.OpenURL(StoreURL.GetStoreURL());
+        Application.OpenURL(StoreURL.GetStoreURL());
 
     }
 
@@ -418,7 +398,6 @@ public class Strip : BaseInternetButtonScript
                         Cockpit.AdsFreeAcquired();
                     }
                     StripManager.Instance.ReturnFromCharacterPurchase();
-                   
                 }
                 SingletonGO<GameManager>.Instance.PleaseWaitScript.DisablePleaseWait();
             });
@@ -430,7 +409,7 @@ public class Strip : BaseInternetButtonScript
         // Adds one second so the display rounds up, e.g. 0.4s left shows 00:01, not 00:00.
         timeLeft = timeLeft.Add(new TimeSpan(0, 0, 1));
         string result;
-        
+
         // Hours are shown only when at least one is left, e.g. 1h 5m 3s gives 01:05:03 and 4m 9s
         // gives 04:09; any days are dropped.
         if (timeLeft.Hours > 0)
@@ -466,14 +445,13 @@ public class Strip : BaseInternetButtonScript
                 // DisableStrip clears isActive first, so this call is not ignored.
                 ActivateStripNew(freeGiftReady, stripRect.anchoredPosition.y);
             }
-            
         }
     }
 
     protected override void ButtonClickAction()
     {
-       // Runs the base click handling before the type-specific action.
-       base.ButtonClickAction();
+        // Runs the base click handling before the type-specific action.
+        base.ButtonClickAction();
         switch(currStripPreset.stripType)
         {
             case StripManager.StripType.RED_EarnCoins:
