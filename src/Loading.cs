@@ -70,7 +70,7 @@ public class Loading : MonoBehaviour
         // Maps 0..100 percent onto a bar width of 0..1000 units, e.g. 45 gives 450.
         float value = Mathf.Lerp(0f, 1000f, percentage/ 100f);
 
-        loadingRect.sizeDelta=(new Vector2(value, 100f));
+        loadingRect.sizeDelta = new Vector2(value, 100f);
         loadingText.text = percentage.ToString()+"%";
     }
 }
