@@ -21,10 +21,10 @@ public class NewRecord : MonoBehaviour
     private void Awake()
     {
         // Collapsed vertically so the sequence can grow it from zero height.
-        strip.transform.localScale=(new Vector3(1f, 0f, 1f));
+        strip.transform.localScale = new Vector3(1f, 0f, 1f);
 
         // Starts off-screen left; the sequence moves it to x 0 and then out to x 2000.
-        newRecordImage.transform.localPosition=(new Vector3(-2000f, 10f, 0f));
+        newRecordImage.transform.localPosition = new Vector3(-2000f, 10f, 0f);
     }
 
     public void ActivateNewRecord()
