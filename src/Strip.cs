@@ -65,13 +65,13 @@ public class Strip : BaseInternetButtonScript
     {
         currStripPreset.stripType = StripManager.StripType.None;
         // Width 2000 with zero height; the open animation grows the height to targetStripHeight.
-        stripRect.sizeDelta=(new Vector2(2000f, 0f));
+        stripRect.sizeDelta = new Vector2(2000f, 0f);
         // Text, icon and IAP button start off-screen at x -2000 and slide in during the animation.
-        stripText.GetComponent<RectTransform>().anchoredPosition=(new Vector2(-2000f, 10f));
-        stripIcon.GetComponent<RectTransform>().anchoredPosition=(new Vector2(-2000f, 0f));
-        iapButton.anchoredPosition=(new Vector2(-2000f, iapButton.anchoredPosition.y));
-        stripIcon.sprite=(null);
-        stripText.fontSize=(120);
+        stripText.GetComponent<RectTransform>().anchoredPosition = new Vector2(-2000f, 10f);
+        stripIcon.GetComponent<RectTransform>().anchoredPosition = new Vector2(-2000f, 0f);
+        iapButton.anchoredPosition = new Vector2(-2000f, iapButton.anchoredPosition.y);
+        stripIcon.sprite = null;
+        stripText.fontSize = 120;
     }
 
     public void ActivateStripNew(StripManager.StripPreset stripPreset, float yPos, float delay = 0f, float stripHeight = 300f)
@@ -90,8 +90,8 @@ public class Strip : BaseInternetButtonScript
         {
             // The character strip raises the text and shrinks the font to leave room for the IAP
             // button below.
-            stripText.GetComponent<RectTransform>().anchoredPosition = (new Vector2(-2000f, 50f));
-            stripText.fontSize=(90);
+            stripText.GetComponent<RectTransform>().anchoredPosition = new Vector2(-2000f, 50f);
+            stripText.fontSize = 90;
             // Must be set before SetStripNew, because SetText reads _currStripCharacter for this
             // type.
             _currStripCharacter = StripManager.Instance.GetStripCharacter();
