@@ -26,21 +26,21 @@ public class Loading : MonoBehaviour
         loadingRect = loadingBar.GetComponent<RectTransform>();
         // Both handlers are subscribed before Cockpit.Instance is touched, so events raised while
         // the instance is created are not missed.
-        Cockpit.OnInitialized += new Action(this.Cockpit_OnInitialized);
-        Cockpit.OnProgress += new Action<int, string>(this.OnProgress);
+        Cockpit.OnInitialized += this.Cockpit_OnInitialized;
+        Cockpit.OnProgress += this.OnProgress;
         Cockpit cockpit = Cockpit.Instance;
     }
 
     private void OnDestroy()
     {
-        Cockpit.OnInitialized -= new Action(this.Cockpit_OnInitialized);
-        Cockpit.OnProgress -= new Action<int, string>(this.OnProgress);
+        Cockpit.OnInitialized -= this.Cockpit_OnInitialized;
+        Cockpit.OnProgress -= this.OnProgress;
     }
 
     private void Start()
     {
         ObjectPoolingManager.CreatePools(false);
-        ObjectPoolingManager.AddPoolsWithTag(ObjectPoolingTag.Default, (Action)null);
+        ObjectPoolingManager.AddPoolsWithTag(ObjectPoolingTag.Default, null);
         base.StartCoroutine(this.LoadScene());
     }
 
