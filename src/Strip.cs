@@ -163,22 +163,22 @@ public class Strip : BaseInternetButtonScript
     /// </summary>
     private void KillTweens()
     {
-        if ((stripOpenSeq != null) && stripOpenSeq.IsPlaying())
+        if (stripOpenSeq != null && stripOpenSeq.IsPlaying())
         {
             stripOpenSeq.Kill();
         }
 
-        if ((stripCloseSeq != null) && stripCloseSeq.IsPlaying())
+        if (stripCloseSeq != null && stripCloseSeq.IsPlaying())
         {
             stripCloseSeq.Kill();
         }
 
-        if ((iconSeq != null) && iconSeq.IsPlaying())
+        if (iconSeq != null && iconSeq.IsPlaying())
         {
             iconSeq.Kill();
         }
 
-        if ((iapIconSeq != null) && iapIconSeq.IsPlaying())
+        if (iapIconSeq != null && iapIconSeq.IsPlaying())
         {
             iapIconSeq.Kill();
         }
