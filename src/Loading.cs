@@ -68,9 +68,9 @@ public class Loading : MonoBehaviour
     private void OnProgress(int percentage, string text)
     {
         // Maps 0..100 percent onto a bar width of 0..1000 units, e.g. 45 gives 450.
-        float value = Mathf.Lerp(0f, 1000f, percentage/ 100f);
+        float barWidth = Mathf.Lerp(0f, 1000f, percentage / 100f);
 
-        loadingRect.sizeDelta = new Vector2(value, 100f);
+        loadingRect.sizeDelta = new Vector2(barWidth, 100f);
         loadingText.text = percentage.ToString()+"%";
     }
 }
