@@ -243,7 +243,7 @@ public class Strip : BaseInternetButtonScript
         // Timeline after delay: height grows over 0.18s, a whoosh plays, text slides in over
         // 0.37s, then the icon or IAP button animates.
         stripOpenSeq.SetDelay(delay).
-            Append(DOTween.To(new DOSetter<float>(this.DoScaleStripAnimation), 0f, targetStripHeight, 0.18f).SetEase(Ease.OutQuad)).
+            Append(DOTween.To(this.DoScaleStripAnimation, 0f, targetStripHeight, 0.18f).SetEase(Ease.OutQuad)).
             AppendCallback(delegate ()
             {
                 SingletonGO<SoundManager>.Instance.PlaySound(SingletonGO<SoundManager>.Instance.woosh);
