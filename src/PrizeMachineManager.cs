@@ -264,8 +264,8 @@ public class PrizeMachineManager : MonoBehaviour {
         return this.isCurrPrizeNew;
     }
 
-    private void WinNewPrize( PrizeType pT ) {
-        switch( pT ) {
+    private void WinNewPrize( PrizeType prizeType ) {
+        switch( prizeType ) {
             case PrizeType.NewCharacter :
                 WinNewCharacter();
                 break;
@@ -286,34 +286,34 @@ public class PrizeMachineManager : MonoBehaviour {
     /// </summary>
     private void WinNewCharacter() {
         List<PrizeCharacter> availableList = new List<PrizeCharacter>();
-        List<PrizeCharacter.CharacterRarity> charRarCount = new List<PrizeCharacter.CharacterRarity>();
-        List<GameManager.GameTheme> charThemeCount = new List<GameManager.GameTheme>();
+        List<PrizeCharacter.CharacterRarity> availableRarities = new List<PrizeCharacter.CharacterRarity>();
+        List<GameManager.GameTheme> availableThemes = new List<GameManager.GameTheme>();
 
         foreach( PrizeCharacter pc in this.prizeCharacterList ) {
             // storeIndex is 1-based while skin indices are 0-based, hence the minus one.
             if( unlockedThemesList.Contains( pc.theme ) && !pc.themeOpener && !QUADETRAUtils.SingletonGO<SSManager>.Instance.IsSkinOwned( pc.storeIndex - 1 ) ) {
                 availableList.Add( pc );
 
-                if( !charThemeCount.Contains( pc.theme ) ) {
-                    charThemeCount.Add( pc.theme );
+                if( !availableThemes.Contains( pc.theme ) ) {
+                    availableThemes.Add( pc.theme );
                 }
             }
         }
 
-        if( charThemeCount.Count == 0 ) {
+        if( availableThemes.Count == 0 ) {
             WinRandom();
             return;
         }
 
         // Select random theme
-        GameManager.GameTheme randomThemeSelected = charThemeCount[ Random.Range( 0, charThemeCount.Count ) ];
+        GameManager.GameTheme randomThemeSelected = availableThemes[ Random.Range( 0, availableThemes.Count ) ];
         List<PrizeCharacter> charactersBasedOnTheme = new List<PrizeCharacter>();
         foreach( PrizeCharacter pc in availableList ) {
             if( pc.theme == randomThemeSelected ) {
                 charactersBasedOnTheme.Add( pc );
 
-                if( !charRarCount.Contains( pc.rarity ) ) {
-                    charRarCount.Add( pc.rarity );
+                if( !availableRarities.Contains( pc.rarity ) ) {
+                    availableRarities.Add( pc.rarity );
                 }
             }
         }
@@ -322,15 +322,15 @@ public class PrizeMachineManager : MonoBehaviour {
         PrizeCharacter.CharacterRarity wonCharRar = PrizeCharacter.CharacterRarity.Common;
         // With both rarities present, Rare wins on a roll of at least 0.85, about a 15% chance;
         // otherwise Common.
-        if( charRarCount.Count == 2 ) {
+        if( availableRarities.Count == 2 ) {
             float chance = Random.Range( 0f, 1f );
             if( chance >= 0.85f && chance <= 1f ) {
                 wonCharRar = PrizeCharacter.CharacterRarity.Rare;
             }
-        } else if( charRarCount.Count == 1 ) {
-            if( charRarCount.Contains( PrizeCharacter.CharacterRarity.Common ) ) {
+        } else if( availableRarities.Count == 1 ) {
+            if( availableRarities.Contains( PrizeCharacter.CharacterRarity.Common ) ) {
                 wonCharRar = PrizeCharacter.CharacterRarity.Common;
-            } else if( charRarCount.Contains( PrizeCharacter.CharacterRarity.Rare ) ) {
+            } else if( availableRarities.Contains( PrizeCharacter.CharacterRarity.Rare ) ) {
                 wonCharRar = PrizeCharacter.CharacterRarity.Rare;
             }
         }
@@ -355,20 +355,20 @@ public class PrizeMachineManager : MonoBehaviour {
     /// character when no locked theme has an unowned opener.
     /// </summary>
     private void WinNewTheme() {
-        List<GameManager.GameTheme> counterThemes = new List<GameManager.GameTheme>();
+        List<GameManager.GameTheme> openerThemes = new List<GameManager.GameTheme>();
         List<PrizeCharacter> availableList = new List<PrizeCharacter>();
         foreach( PrizeCharacter pc in this.prizeCharacterList ) {
             if( !unlockedThemesList.Contains( pc.theme ) && pc.themeOpener && !QUADETRAUtils.SingletonGO<SSManager>.Instance.IsSkinOwned( pc.storeIndex - 1 ) ) {
                 availableList.Add( pc );
 
-                if( !counterThemes.Contains( pc.theme ) ) {
-                    counterThemes.Add( pc.theme );
+                if( !openerThemes.Contains( pc.theme ) ) {
+                    openerThemes.Add( pc.theme );
                 }
             }
         }
 
         if( availableList.Count > 0 ) {
-            GameManager.GameTheme selectedTheme = counterThemes[ Random.Range( 0, counterThemes.Count ) ];
+            GameManager.GameTheme selectedTheme = openerThemes[ Random.Range( 0, openerThemes.Count ) ];
             unlockedThemesList.Add( selectedTheme );
             // Persisted and flushed at once, so the theme stays unlocked even if the app closes
             // before the prize is shown.
