@@ -38,10 +38,10 @@ public class EarnCoinAnimation : MonoBehaviour
 			yUpDirection = -1;
 		}
 
-		Vector3 MOVE_ENDPOINT = new Vector3(Random.Range(50f, 450f) * sideDirection, Random.Range(100f, 1000f) * yUpDirection, 0);
+		Vector3 moveEndpoint = new Vector3(Random.Range(50f, 450f) * sideDirection, Random.Range(100f, 1000f) * yUpDirection, 0);
 
 		earnCoinSeq = DOTween.Sequence();
-		earnCoinSeq.Append(transform.DOLocalMove(MOVE_ENDPOINT, moveTime).SetEase(Ease.OutQuad));
+		earnCoinSeq.Append(transform.DOLocalMove(moveEndpoint, moveTime).SetEase(Ease.OutQuad));
 		earnCoinSeq.Append(transform.DOScale(0f, 0.37f).SetEase(Ease.InQuad).SetDelay(Random.Range(0.1f, 0.2f)));
 	}
 
