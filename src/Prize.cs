@@ -23,10 +23,10 @@ public class Prize : MonoBehaviour {
 
     public void ActivatePrizeShake() {
         prizeBody.isKinematic = false;
-        float randomInvoke = Random.Range(0f, 0.5f);
+        float firstShakeDelay = Random.Range(0f, 0.5f);
         // A random start of 0 to 0.5 s keeps prizes from kicking in unison. Repeats every 1 s
         // until DisablePrizeShake.
-        InvokeRepeating("DoPrizeShake", randomInvoke, 1f);
+        InvokeRepeating("DoPrizeShake", firstShakeDelay, 1f);
     }
 
     private void DoPrizeShake() {
