@@ -7,14 +7,14 @@ public static class IAPPricesData {
 
     private static Dictionary<IAPProductEnum, string> productEnumToProductId;
     private static Dictionary<string, string> productIdToProductPrice;
-    private static bool isActive = false;
+    private static bool isInitialized = false;
 
     /// <summary>
     /// Only the first call does any work. A later call returns at once and never invokes its
     /// callback.
     /// </summary>
     public static void Init(Action callback = null) {
-        if(isActive)
+        if(isInitialized)
             return;
 
         productIdToProductPrice = new Dictionary<string, string>();
@@ -24,7 +24,7 @@ public static class IAPPricesData {
         // IAP is given the dictionary to fill. Until an entry exists, GetLocalPrice returns the
         // caller's default.
         IAP.RequestProductPrices(productIdToProductPrice, callback);
-        isActive = true;
+        isInitialized = true;
     }
 
     public static string GetLocalPrice(IAPProductEnum product, string defaultPrice) {
