@@ -1,5 +1,4 @@
 using DG.Tweening;
-using DG.Tweening.Core;
 using QUADETRA.QUADETRACockpit;
 using QUADETRA.QUADETRAGifts;
 using QUADETRA.POAIAP;
