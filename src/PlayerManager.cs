@@ -1,6 +1,6 @@
-// Plain sledding gameplay: a run slides at a steady speed (score = metres), picks up a coin every fixed
-// distance, shows the theme's buffer effect for its first seconds and crashes at a random distance (a run
-// lasts about 5 to 20 s).
+// Plain stand-in for the sledding gameplay: a run slides at a steady speed (score = metres), picks up a
+// coin every fixed distance, shows the theme's buffer effect for its first seconds and crashes at a random
+// distance (a run lasts about 5 to 20 s).
 using System.Collections.Generic;
 using QUADETRA.QUADETRAUtils;
 using UnityEngine;
