@@ -114,8 +114,6 @@ namespace QUADETRA.QUADETRACockpit
 			});
 		}
 
-
-
 		public void Pause()
 		{
 			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Cockpit Paused");
@@ -179,8 +177,6 @@ namespace QUADETRA.QUADETRACockpit
 			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "----- WillLeaveForActions -----");
 			CockpitPrefs.OutFromAppForActions = true;
 		}
-
-
 
 		private void ResumedFromActions()
 		{
@@ -411,8 +407,6 @@ namespace QUADETRA.QUADETRACockpit
 			SyncObjectParams<AdsUpdater>.OnInitialized += AdsUpdaterOnInitialized;
 			AdsUpdater.Instance(user.Id, game.Id);
 		}
-
-
 
 		void AdsUpdaterOnInitialized ()
 		{
