@@ -12,7 +12,7 @@ namespace QUADETRA.QUADETRACockpit
 		private const int TIMEOUT = 30;
 
 		public Cockpit cockpit;
-		
+
 		void Awake()
 		{
 			DontDestroyOnLoad(this);
