@@ -57,7 +57,7 @@ namespace QUADETRA.QUADETRACockpit
 		public CockpitPrefs ()
 		{
 		}
-			
+
 		/// <summary>
 		/// Player authentication token.
 		/// </summary>
@@ -249,7 +249,7 @@ namespace QUADETRA.QUADETRACockpit
 		{
 			return ExtendedPlayerPrefs.GetString (KEY_IN_GAME_PARAM+inGameParameterName, string.Empty);
 		}
-			
+
 		/// <summary>
 		/// Value is stored through ToString(), so a null Value throws, and the original type is
 		/// lost on read.
@@ -282,7 +282,7 @@ namespace QUADETRA.QUADETRACockpit
 		public static string ReplaceMessageVars(string messageText)
 		{
 			string varName = string.Empty;
-			
+
 			do
 			{
 				// Takes the first "[...]" match. When no bracket is left, Groups[1].Value is
@@ -294,10 +294,10 @@ namespace QUADETRA.QUADETRACockpit
 				messageText = messageText.Replace("[" + varName + "]", MessageVariableValue(varName));
 			}
 			while(!string.IsNullOrEmpty(varName));
-				
+
 			return messageText;
 		}
-		
+
 		/// <summary>
 		/// Reads the in-game parameter of that name. An unknown name resolves to an empty
 		/// string, so "[x]" simply disappears from the text.
@@ -324,7 +324,7 @@ namespace QUADETRA.QUADETRACockpit
 				ExtendedPlayerPrefs.Flush ();
 			}
 		}
-			
+
 		/// <summary>
 		/// Counter since the first Show of the POPRateUs. Used to trigger the next Show
 		/// </summary>
@@ -517,7 +517,7 @@ namespace QUADETRA.QUADETRACockpit
 				ExtendedPlayerPrefs.Flush ();
 			}
 		}
-			
+
 		/// <summary>
 		/// Returns true if player is out from app to perform an action
 		/// </summary>
@@ -535,7 +535,7 @@ namespace QUADETRA.QUADETRACockpit
 				ExtendedPlayerPrefs.Flush ();
 			}
 		}
-			
+
 		/// <summary>
 		/// Gets a value indicating whether game is ads free.
 		/// </summary>
@@ -575,7 +575,7 @@ namespace QUADETRA.QUADETRACockpit
 		{
 			return TalladorPrefs.GetDbObjectVersion (tableName);
 		}
-			
+
 		/// <summary>
 		/// Sets the version of a Release Manager table.
 		/// </summary>
@@ -599,7 +599,7 @@ namespace QUADETRA.QUADETRACockpit
 				ExtendedPlayerPrefs.Flush ();
 			}
 		}
-			
+
 		public static string AppIdiOS 
 		{
 			get 
