@@ -92,7 +92,7 @@ namespace QUADETRA.QUADETRACockpit
 						return;
 					}
 
-						Loom.StartSingleThread(delegate()
+					Loom.StartSingleThread(delegate()
 					{
 						if(CockpitHttp.RequestFailed(request))
 						{
@@ -230,7 +230,7 @@ namespace QUADETRA.QUADETRACockpit
 
 						return;
 					}
-					
+
 					Loom.StartSingleThread(delegate()
 					{
 						// With no callback there is nothing to report, so the body is not parsed.
@@ -344,7 +344,7 @@ namespace QUADETRA.QUADETRACockpit
 		{
 			Id = USER_ID_DOES_NOT_EXIST;
 		}
-			
+
 		public delegate void OnUserInfoRetrieved(int id);
 
 		private Dictionary<string, string> UserParamsToDict(string platform,
