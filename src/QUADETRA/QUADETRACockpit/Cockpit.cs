@@ -107,7 +107,7 @@ namespace QUADETRA.QUADETRACockpit
 						cockpitProgress.OnProgress -= ProgressManagerOnProgress;
 					}
 
-					global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Cockpit Initialized");
+					Logger.d(Logger.Type.Cockpit, "Cockpit Initialized");
 					Initialized = true;
 					OnInitialized.Invoke();
 				}
@@ -116,7 +116,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		public void Pause()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Cockpit Paused");
+			Logger.d(Logger.Type.Cockpit, "Cockpit Paused");
 			// Notifications are scheduled only while the app is away and removed on return.
 			LocalNotificationManager.Schedule();
 			cockpitProgress.Pause();
@@ -125,7 +125,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		public void Resume()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Cockpit Resumed");
+			Logger.d(Logger.Type.Cockpit, "Cockpit Resumed");
 			session.Resume();
 			cockpitProgress.Continue();
 			LocalNotificationManager.Unschedule();
@@ -174,13 +174,13 @@ namespace QUADETRA.QUADETRACockpit
 
 		public static void WillLeaveForActions()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "----- WillLeaveForActions -----");
+			Logger.d(Logger.Type.Cockpit, "----- WillLeaveForActions -----");
 			CockpitPrefs.OutFromAppForActions = true;
 		}
 
 		private void ResumedFromActions()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "----- ResumedFromActions -----");
+			Logger.d(Logger.Type.Cockpit, "----- ResumedFromActions -----");
 
 			CockpitPrefs.OutFromAppForActions = false;
 		}
@@ -197,7 +197,7 @@ namespace QUADETRA.QUADETRACockpit
 			cockpitProgress.Start ();
 			cockpitProgress.StepReached ();
 
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Started Cockpit Initialization...");
+			Logger.d(Logger.Type.Cockpit, "Started Cockpit Initialization...");
 
 			InitCockpitVars();
 			InitThirds ();
@@ -233,14 +233,14 @@ namespace QUADETRA.QUADETRACockpit
 			if(!GameServicesPrefs.DidFirstLogin || GameServicesPrefs.ConnectedBefore)
 			{
 				GameServicesPrefs.DidFirstLogin = true;
-				global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Connecting to game services");
+				Logger.d(Logger.Type.Cockpit, "Connecting to game services");
 				Singleton<GameServices>.Instance.Authenticate(null);
 			}
 		}
 
 		private void InitThirds()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Initializing Thirds...");
+			Logger.d(Logger.Type.Cockpit, "Initializing Thirds...");
 
 			if(SettingsObject<NotificationManagerSettings>.Instance.requestNotificationPermissionOnLaunchForIOS)
 				LocalNotificationManager.RequestPermissions();
@@ -266,7 +266,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		void HandleOnGameInitialized ()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Game initialized");
+			Logger.d(Logger.Type.Cockpit, "Game initialized");
 
 			cockpitProgress.StepReached ();
 
@@ -285,7 +285,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		void HandleOnDeviceInitialized ()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Device initialized");
+			Logger.d(Logger.Type.Cockpit, "Device initialized");
 
 			cockpitProgress.StepReached ();
 
@@ -332,7 +332,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		private void OnUserRegistered(int userId, int registrationStatus)
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "User registered");
+			Logger.d(Logger.Type.Cockpit, "User registered");
 
 			cockpitProgress.StepReached ();
 
@@ -383,7 +383,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		private void UserInitFinished()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "User initialized");
+			Logger.d(Logger.Type.Cockpit, "User initialized");
 
 			cockpitProgress.StepReached ();
 
@@ -410,7 +410,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		void AdsUpdaterOnInitialized ()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Ads updater initialized");
+			Logger.d(Logger.Type.Cockpit, "Ads updater initialized");
 
 			cockpitProgress.StepReached ();
 
@@ -439,7 +439,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		void AdsManagerOnInitialized ()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Ads manager initialized");
+			Logger.d(Logger.Type.Cockpit, "Ads manager initialized");
 
 			cockpitProgress.StepReached ();
 
@@ -465,7 +465,7 @@ namespace QUADETRA.QUADETRACockpit
 
 		void GameParametersOnInitialized ()
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Game parameters initialized");
+			Logger.d(Logger.Type.Cockpit, "Game parameters initialized");
 
 			SyncObjectParams<GameParameters>.OnInitialized -= GameParametersOnInitialized;
 
