@@ -22,7 +22,7 @@ namespace QUADETRA.QUADETRACockpit
 		{
 			base.Init ();
 
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Initializing game parameters...");
+			Logger.d(Logger.Type.Cockpit, "Initializing game parameters...");
 			// One step for release managers and one for in-game parameters; each path below calls
 			// StepFinished once per step, even on failure.
 			stepsToInitialize = 2;
@@ -38,7 +38,7 @@ namespace QUADETRA.QUADETRACockpit
 				{
 					if(response == null)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Get game parameters - response is null");
+						Logger.e(Logger.Type.Cockpit, "Get game parameters - response is null");
 						// A null response means no data at all, so both pending steps are skipped
 						// instead of waiting for callbacks.
 						SkipAllSteps();
@@ -47,7 +47,7 @@ namespace QUADETRA.QUADETRACockpit
 
 					if(response.StatusCode != 200)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Get game parameters response error - " + response.Message);
+						Logger.e(Logger.Type.Cockpit, "Get game parameters response error - " + response.Message);
 						SkipAllSteps();
 						return;
 					}
@@ -55,7 +55,7 @@ namespace QUADETRA.QUADETRACockpit
 					try
 					{
 						JObject json = CockpitHttp.ParseJson(response.DataAsText);
-						global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, json.ToString());
+						Logger.d(Logger.Type.Cockpit, json.ToString());
 
 						try
 						{
@@ -69,7 +69,7 @@ namespace QUADETRA.QUADETRACockpit
 						}
 						catch(Exception e)
 						{
-							global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Unable to initialize release managers.\n" + e.Message);
+							Logger.e(Logger.Type.Cockpit, "Unable to initialize release managers.\n" + e.Message);
 							StepFinished();
 						}
 
@@ -85,13 +85,13 @@ namespace QUADETRA.QUADETRACockpit
 						}
 						catch(Exception e)
 						{
-							global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Unable to initialize in game parameters.\n" + e.Message);
+							Logger.e(Logger.Type.Cockpit, "Unable to initialize in game parameters.\n" + e.Message);
 							StepFinished();
 						}
 					}
 					catch(Exception e)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Unable to initialize game parameters.\n" + e.Message);
+						Logger.e(Logger.Type.Cockpit, "Unable to initialize game parameters.\n" + e.Message);
 						// Reached only when the body cannot be parsed; neither step has been
 						// counted yet, so all are skipped.
 						SkipAllSteps();
@@ -146,7 +146,7 @@ namespace QUADETRA.QUADETRACockpit
 				// Applies only strictly newer data; an equal timestamp counts as up to date.
 				if(InGameParameters.LastUpdated >= lastUpdated)
 				{
-					global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "InGameParameters are up to date");
+					Logger.d(Logger.Type.Cockpit, "InGameParameters are up to date");
 					if(callback != null)
 					{
 						callback();
@@ -175,11 +175,11 @@ namespace QUADETRA.QUADETRACockpit
 				// applied again on the next fetch.
 				InGameParameters.LastUpdated = lastUpdated;
 
-				global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "InGameParameters successfuly initialized");
+				Logger.d(Logger.Type.Cockpit, "InGameParameters successfuly initialized");
 			}
 			catch(Exception e)
 			{
-				global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Init inGameParameters error - \n" + e.Message);
+				Logger.e(Logger.Type.Cockpit, "Init inGameParameters error - \n" + e.Message);
 			}
 
 			// Every path ends in exactly one callback, so the waiting step always finishes.
