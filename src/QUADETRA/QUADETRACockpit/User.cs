@@ -34,7 +34,7 @@ namespace QUADETRA.QUADETRACockpit
 		{
 			base.Init ();
 
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Initializing user...");
+			Logger.d(Logger.Type.Cockpit, "Initializing user...");
 		}
 
 		public delegate void onUserRegistered(int userId, int registrationStatus);
@@ -52,7 +52,7 @@ namespace QUADETRA.QUADETRACockpit
 		                     string gameCenterUsername,
 		                     onUserRegistered callback)
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Registering user...");
+			Logger.d(Logger.Type.Cockpit, "Registering user...");
 
 			Dictionary<string, string> parameters = UserParamsToDict (platform, gameId, deviceIdentifier, deviceModel, systemVersion,
 				                                        language, location, gameVersion, pushNotifications,
@@ -69,7 +69,7 @@ namespace QUADETRA.QUADETRACockpit
 				{
 					if(response == null)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Register user - response is null");
+						Logger.e(Logger.Type.Cockpit, "Register user - response is null");
 						if(callback != null)
 						{
 							// These early failure callbacks run directly on the thread that
@@ -82,7 +82,7 @@ namespace QUADETRA.QUADETRACockpit
 
 					if(response.StatusCode != 200)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Register user response error - " + response.Message);
+						Logger.e(Logger.Type.Cockpit, "Register user response error - " + response.Message);
 
 						if(callback != null)
 						{
@@ -96,7 +96,7 @@ namespace QUADETRA.QUADETRACockpit
 					{
 						if(CockpitHttp.RequestFailed(request))
 						{
-							global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Unable to register user");
+							Logger.e(Logger.Type.Cockpit, "Unable to register user");
 
 							if(callback != null)
 							{
@@ -112,7 +112,7 @@ namespace QUADETRA.QUADETRACockpit
 						try
 						{
 							var jsonResponse = CockpitHttp.ParseJson(response.DataAsText);
-							global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
+							Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
 
 							// A failed reply that is not the existing-user message reports failure
 							// with id zero.
@@ -123,7 +123,7 @@ namespace QUADETRA.QUADETRACockpit
 								// this case into a failed registration.
 								if(message == "User already exists")
 								{
-									global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "User already exist");
+									Logger.d(Logger.Type.Cockpit, "User already exist");
 
 									// An existing user's id is stored too, so later calls act for
 									// that user.
@@ -198,7 +198,7 @@ namespace QUADETRA.QUADETRACockpit
 		                     string gameCenterUsername,
 		                     onUserUpdated callback)
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Updating user...");
+			Logger.d(Logger.Type.Cockpit, "Updating user...");
 
 			Dictionary<string, string> parameters = UserParamsToDict (platform, gameId, deviceIdentifier, deviceModel, systemVersion,
 				language, location, gameVersion, pushNotifications,
@@ -210,7 +210,7 @@ namespace QUADETRA.QUADETRACockpit
 				{
 					if(response == null)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Update user - response is null");
+						Logger.e(Logger.Type.Cockpit, "Update user - response is null");
 						if(callback != null)
 						{
 							callback();
@@ -221,7 +221,7 @@ namespace QUADETRA.QUADETRACockpit
 
 					if(response.StatusCode != 200)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Update user response error - " + response.Message);
+						Logger.e(Logger.Type.Cockpit, "Update user response error - " + response.Message);
 
 						if(callback != null)
 						{
@@ -244,7 +244,7 @@ namespace QUADETRA.QUADETRACockpit
 							var jsonResponse = CockpitHttp.ParseJson(response.DataAsText);
 							Loom.DispatchToMainThread(delegate()
 							{
-								global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
+								Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
 							});
 						}
 						catch(Exception e)
@@ -267,14 +267,14 @@ namespace QUADETRA.QUADETRACockpit
 		public delegate void onUserDataDeleted(bool success);
 		public void DeleteData(int gameId, onUserDataDeleted callback)
 		{
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "Deleting user data - userId: " + Id + ", gameId: " + gameId);
+			Logger.d(Logger.Type.Cockpit, "Deleting user data - userId: " + Id + ", gameId: " + gameId);
 
 			CockpitHttp.Delete(Urls.DeleteUserData(Id, gameId),
 				delegate (global::BestHTTP.HTTPRequest req, global::BestHTTP.HTTPResponse response)
 				{
 					if(response == null)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Delete user data - response is null");
+						Logger.e(Logger.Type.Cockpit, "Delete user data - response is null");
 						if(callback != null)
 						{
 							callback(false);
@@ -285,7 +285,7 @@ namespace QUADETRA.QUADETRACockpit
 
 					if(response.StatusCode != 200)
 					{
-						global::QUADETRA.QUADETRALogger.Logger.e(Logger.Type.Cockpit, "Delete user data response error - " + response.Message);
+						Logger.e(Logger.Type.Cockpit, "Delete user data response error - " + response.Message);
 
 						if(callback != null)
 						{
@@ -307,7 +307,7 @@ namespace QUADETRA.QUADETRACockpit
 							var jsonResponse = CockpitHttp.ParseJson(response.DataAsText);
 							Loom.DispatchToMainThread(delegate()
 							{
-								global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
+								Logger.d(Logger.Type.Cockpit, jsonResponse.ToString());
 							});
 
 							// Success needs both HTTP 200 and a success flag in the body; anything
@@ -380,7 +380,7 @@ namespace QUADETRA.QUADETRACockpit
 		public void Login()
 		{
 			SyncObject<UserLoginLogger>.Instance.SaveLog();
-			global::QUADETRA.QUADETRALogger.Logger.d(Logger.Type.Cockpit, "User Logged-In.");
+			Logger.d(Logger.Type.Cockpit, "User Logged-In.");
 		}
 
 		public override string ToString ()
