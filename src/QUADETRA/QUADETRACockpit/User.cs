@@ -74,7 +74,7 @@ namespace QUADETRA.QUADETRACockpit
 						{
 							// These early failure callbacks run directly on the thread that
 							// handled the response, not through the main-thread dispatcher.
-							callback(0, REGISTER_FAILED_ERROR);
+							callback(USER_ID_DOES_NOT_EXIST, REGISTER_FAILED_ERROR);
 						}
 
 						return;
@@ -86,7 +86,7 @@ namespace QUADETRA.QUADETRACockpit
 
 						if(callback != null)
 						{
-							callback(0, REGISTER_FAILED_ERROR);
+							callback(USER_ID_DOES_NOT_EXIST, REGISTER_FAILED_ERROR);
 						}
 
 						return;
@@ -102,7 +102,7 @@ namespace QUADETRA.QUADETRACockpit
 							{
 								Loom.DispatchToMainThread(delegate()
 								{
-									callback(0, REGISTER_FAILED_ERROR);
+									callback(USER_ID_DOES_NOT_EXIST, REGISTER_FAILED_ERROR);
 								});
 							}
 
@@ -144,7 +144,7 @@ namespace QUADETRA.QUADETRACockpit
 								{
 									Loom.DispatchToMainThread(delegate()
 									{
-										callback(0, REGISTER_FAILED_ERROR);
+										callback(USER_ID_DOES_NOT_EXIST, REGISTER_FAILED_ERROR);
 									});
 								}
 
@@ -169,7 +169,7 @@ namespace QUADETRA.QUADETRACockpit
 							{
 								Loom.DispatchToMainThread(delegate()
 								{
-									callback(0, REGISTER_FAILED_ERROR);
+									callback(USER_ID_DOES_NOT_EXIST, REGISTER_FAILED_ERROR);
 								});
 							}
 						}
