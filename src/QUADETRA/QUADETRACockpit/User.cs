@@ -360,7 +360,7 @@ namespace QUADETRA.QUADETRACockpit
 		                                                    bool deviceJailbroken,
 		                                                    string gameCenterUsername)
 		{
-			var parameters = new Dictionary<string, string>{
+			return new Dictionary<string, string>{
 					{ "platform",           platform },
 					{ "gameId",             gameId.ToString() },
 					{ "deviceIdentifier",   deviceIdentifier },
@@ -374,7 +374,6 @@ namespace QUADETRA.QUADETRACockpit
 					{ "deviceJailbroken",   deviceJailbroken ? "1" : "0" },
 					{ "gameCenterUsername", gameCenterUsername}
 					};
-			return parameters;
 		}
 
 		public void Login()
