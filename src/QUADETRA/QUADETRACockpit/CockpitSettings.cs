@@ -10,7 +10,7 @@ namespace QUADETRA.QUADETRACockpit
 	public class CockpitSettings : SettingsObject<CockpitSettings>
 	{
 		/// <summary>
-		/// Str flag to toggle Cockpit ON and OFF. Used to disable Cockpit dependency on debug and testing games
+		/// Flag to toggle Cockpit ON and OFF. Used to disable Cockpit dependency on debug and testing games
 		/// </summary>
 		public bool Enabled = true;
 
@@ -28,17 +28,17 @@ namespace QUADETRA.QUADETRACockpit
 		public bool syncPlatformsNames = true;
 
 		/// <summary>
-		/// Str flag to use the dev host
+		/// Flag to use the dev host
 		/// </summary>
 		public bool forceDev;
 
 		/// <summary>
-		/// Str flag to use the prod host
+		/// Flag to use the prod host
 		/// </summary>
 		public bool forceProd;
 
 		/// <summary>
-		/// Str flag to force local url on Debug mode
+		/// Flag to force local url on Debug mode
 		/// </summary>
 		public bool forceLocaL;
 
