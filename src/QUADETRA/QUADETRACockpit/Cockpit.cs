@@ -248,8 +248,8 @@ namespace QUADETRA.QUADETRACockpit
 			HTTPManager.Setup();
 
 			//init flurry
-			string flurryAndroildKey = SettingsObject<CockpitSettings>.Instance.FlurryAndroidAPIKey;
-			FlurryAnalytics.startSession(flurryAndroildKey, true);
+			string flurryAndroidKey = SettingsObject<CockpitSettings>.Instance.FlurryAndroidAPIKey;
+			FlurryAnalytics.startSession(flurryAndroidKey, true);
 
 			FacebookManager facebook = SingletonGO<FacebookManager>.Instance;
 
