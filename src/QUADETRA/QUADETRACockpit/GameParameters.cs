@@ -61,8 +61,8 @@ namespace QUADETRA.QUADETRACockpit
 						{
 							// A missing key or wrong JSON type throws here and is counted as a
 							// finished step, so the in-game parameters still load.
-							JArray releaseManagersObj = (JArray)json["data"]["releaseManagers"]["elements"];
-							InitReleaseManagers(releaseManagersObj, delegate(bool success)
+							JArray releaseManagers = (JArray)json["data"]["releaseManagers"]["elements"];
+							InitReleaseManagers(releaseManagers, delegate(bool success)
 							{
 								StepFinished();
 							});
@@ -160,9 +160,9 @@ namespace QUADETRA.QUADETRACockpit
 				// strings.
 				foreach(JProperty property in data.Children())
 				{
-					JObject tmpObj = (JObject)property.Value;
+					JObject parameterGroup = (JObject)property.Value;
 
-					foreach(JProperty innerProperty in tmpObj.Children())
+					foreach(JProperty innerProperty in parameterGroup.Children())
 					{
 						JObject paramObj = (JObject)innerProperty.Value;
 
