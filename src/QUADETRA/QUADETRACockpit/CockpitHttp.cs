@@ -129,10 +129,10 @@ namespace QUADETRA.QUADETRACockpit
 
 			if (pathVars != null) 
 			{
-				foreach (object paramName in pathVars) 
+				foreach (object pathVar in pathVars) 
 				{
 					Regex regEx = new Regex (Regex.Escape("?"));
-					url = regEx.Replace(url, paramName.ToString(), 1);
+					url = regEx.Replace(url, pathVar.ToString(), 1);
 				}
 			}
 
