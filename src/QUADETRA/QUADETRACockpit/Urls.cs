@@ -79,10 +79,10 @@ namespace QUADETRA.QUADETRACockpit
 
 			if (pathVars != null) 
 			{
-				foreach (object paramName in pathVars) 
+				foreach (object pathVar in pathVars) 
 				{
 					System.Text.RegularExpressions.Regex regEx = new System.Text.RegularExpressions.Regex (System.Text.RegularExpressions.Regex.Escape("?"));
-					url = regEx.Replace(url, paramName.ToString(), 1);
+					url = regEx.Replace(url, pathVar.ToString(), 1);
 				}
 			}
 
