@@ -280,7 +280,7 @@ namespace QUADETRA.QUADETRACockpit
 			get 
 			{ 
 				// String comparison, so a custom localURL always counts as not prod.
-				return (Host == HOST_PROD);
+				return Host == HOST_PROD;
 			} 
 		}
 
