@@ -248,7 +248,7 @@ namespace QUADETRA.QUADETRATallador
 		{
 			string query = "SELECT name FROM sqlite_master WHERE type='table' AND name=?";
 			object name = ExecuteScalar(query, tableName);
-			return name == null ? false : true;
+			return name != null;
 		}
 
 		public List<string> TableColumns(string table)
