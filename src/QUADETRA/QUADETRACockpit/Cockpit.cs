@@ -80,7 +80,7 @@ namespace QUADETRA.QUADETRACockpit
 		private void CreateController()
 		{
 			CockpitController controller = SingletonGO<CockpitController>.Instance;
-			controller.GetComponent<CockpitController>().cockpit = this;
+			controller.cockpit = this;
 
 			//init main thread dispatcher
 			GameObject dispatcher = new GameObject("UnityMainThreadDispatcher");
