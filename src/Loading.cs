@@ -61,7 +61,7 @@ public class Loading : MonoBehaviour
     private void Cockpit_OnInitialized()
     {
 
-        QUADETRA.QUADETRAUtils.SyncObject<QUADETRA.QUADETRACockpit.AdsManager>.Instance.ShowInterstitial(QUADETRA.QUADETRACockpit.POPs.L);
+        SyncObject<AdsManager>.Instance.ShowInterstitial(POPs.L);
         this.async.allowSceneActivation = true;
     }
 
